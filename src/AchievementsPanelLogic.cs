@@ -192,7 +192,7 @@ public class AchievementsPanelLogic : MonoBehaviour {
 
                 retVal.Add(entry);
             }
-            else if (carInfo.collectableType == InfoCar.CollectableType.NONE && carInfo.price > 0)
+            else if (carInfo.collectableType == Collectables.CollectableType.None && carInfo.price > 0)
             {
 
                 entry = new CarEntryInfo(1);
@@ -207,7 +207,7 @@ public class AchievementsPanelLogic : MonoBehaviour {
 
                 retVal.Add(entry);
             }
-            else if (carInfo.collectableType != InfoCar.CollectableType.NONE && carInfo.price > 0)
+            else if (carInfo.collectableType != Collectables.CollectableType.None && carInfo.price > 0)
             {
 
                 entry = new CarEntryInfo(2);
@@ -225,7 +225,7 @@ public class AchievementsPanelLogic : MonoBehaviour {
                 entry.unlockInfo[1].challengeTarget = carInfo.quantity;
                 retVal.Add(entry);
             }
-            else if (carInfo.isChallangeReward && carInfo.purchasablePack != InfoCar.PurchasablePack.NONE)
+            else if (carInfo.isChallangeReward && carInfo.purchasablePack != InfoCar.PurchasablePack.none)
             {
                
                 entry = new CarEntryInfo(2);
@@ -265,7 +265,7 @@ public class AchievementsPanelLogic : MonoBehaviour {
 
                 retVal.Add(entry);
             }
-            else if (carInfo.purchasable && carInfo.purchasablePack != InfoCar.PurchasablePack.NONE)
+            else if (carInfo.purchasable && carInfo.purchasablePack != InfoCar.PurchasablePack.none)
             {
 
                 entry = new CarEntryInfo(1);
@@ -282,7 +282,7 @@ public class AchievementsPanelLogic : MonoBehaviour {
 
                 retVal.Add(entry);
             }
-            else if (carInfo.purchasable && carInfo.purchasablePack == InfoCar.PurchasablePack.NONE)
+            else if (carInfo.purchasable && carInfo.purchasablePack == InfoCar.PurchasablePack.none)
             {
 
                 entry = new CarEntryInfo(1);
@@ -297,7 +297,7 @@ public class AchievementsPanelLogic : MonoBehaviour {
 
                 retVal.Add(entry);
             }
-            else if (carInfo.purchasablePack != InfoCar.PurchasablePack.NONE)
+            else if (carInfo.purchasablePack != InfoCar.PurchasablePack.none)
             {
 
                 entry = new CarEntryInfo(1);
@@ -672,7 +672,7 @@ public class AchievementsPanelLogic : MonoBehaviour {
             List<AchievementsEntryInfo> temp = new List<AchievementsEntryInfo>();
             List<AchievementManager.Achievement> achievements = new List<AchievementManager.Achievement>();
 
-            if (!Manager.Instance.isMultiplayerAvailable && category == AchievementManager.AchievementCategory.Multiplayer)
+            if (!Manager.Instance.isMultiplayerAvailable && category == AchievementManager.AchievementCategory.MULTIPLAYER)
                 continue;
 
             achievements = AchievementManager.Instance.achievementsByCategory[category];

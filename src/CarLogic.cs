@@ -218,11 +218,10 @@ public class CarLogic : MonoBehaviour
                 metersDrive = Vector3.Distance((Vector3) lastPositionDrive, myTransform.position);
 
                 lastPositionDrive = myTransform.position;
-            }
 
-            // Reports the distance since the last tick, not a running total; on the first tick it
-            // sends the previous value again.
-            gameLogic.Driving(metersDrive);
+                // Reports the distance since the last tick, not a running total.
+                gameLogic.Driving(metersDrive);
+            }
         }
         else if (isDriving)
         {

@@ -1,0 +1,1 @@
+public delegate void ChallangeCircuitEventCallback(ChallangeCircuit circuit);

@@ -1,0 +1,6 @@
+public enum ChallangeKey
+{
+    Trial,
+    Radar,
+    Crashable
+}

@@ -1,0 +1,6 @@
+public enum ChallangeRewardType
+{
+    Proportion,
+    Money,
+    Car
+}

@@ -1,0 +1,7 @@
+public enum ChallangeScoringSystem
+{
+    AvgProportionOrMoney,
+    ProportionOrMoney,
+    Proportion,
+    Money
+}

@@ -1,0 +1,6 @@
+public enum ChallangeType
+{
+    Trial,
+    Radar,
+    Crashable
+}

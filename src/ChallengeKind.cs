@@ -1,0 +1,6 @@
+public enum ChallengeKind
+{
+    Trial,
+    Radar,
+    Crash
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class RadarChallangeManager : MonoBehaviour
+{
+    // Checkpoint passed when a circuit is finished.
+    public GameObject lastCheckpoint;
+}

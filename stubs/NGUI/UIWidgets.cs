@@ -1,0 +1,229 @@
+// Stand-in for NGUI 3.x widgets (UIRect, UIWidget, UISprite, UITexture, UILabel, UIPanel, UIAtlas): they hold their values.
+using System.Collections.Generic;
+using UnityEngine;
+
+public abstract class UIRect : MonoBehaviour
+{
+    public abstract float alpha { get; set; }
+}
+
+public class UIWidget : UIRect
+{
+    [SerializeField]
+    protected Color mColor = Color.white;
+    [SerializeField]
+    protected int mWidth = 100;
+    [SerializeField]
+    protected int mHeight = 100;
+    [SerializeField]
+    protected int mDepth;
+
+    public Color color
+    {
+        get { return mColor; }
+        set { mColor = value; }
+    }
+
+    public override float alpha
+    {
+        get { return mColor.a; }
+        set { mColor.a = value; }
+    }
+
+    public int width
+    {
+        get { return mWidth; }
+        set { mWidth = value; }
+    }
+
+    public int height
+    {
+        get { return mHeight; }
+        set { mHeight = value; }
+    }
+
+    public int depth
+    {
+        get { return mDepth; }
+        set { mDepth = value; }
+    }
+
+    // Size in the widget's own (local) units.
+    public Vector2 localSize
+    {
+        get { return new Vector2(mWidth, mHeight); }
+    }
+
+    // The widget is centred on its transform, so its centre in world space is the transform's position.
+    public Vector3 worldCenter
+    {
+        get { return transform.position; }
+    }
+
+    // Snaps the local position to whole pixels; sprites and textures also take their native size.
+    public virtual void MakePixelPerfect()
+    {
+        Vector3 position = transform.localPosition;
+        transform.localPosition = new Vector3(Mathf.Round(position.x), Mathf.Round(position.y),
+            Mathf.Round(position.z));
+    }
+}
+
+public abstract class UIBasicSprite : UIWidget
+{
+}
+
+[System.Serializable]
+public class UISpriteData
+{
+    public string name = "Sprite";
+    public int x;
+    public int y;
+    public int width;
+    public int height;
+
+    public UISpriteData()
+    {
+    }
+
+    public UISpriteData(string name, int width, int height)
+    {
+        this.name = name;
+        this.width = width;
+        this.height = height;
+    }
+}
+
+// An atlas: the sprites it holds, by name, with their pixel sizes.
+public class UIAtlas : MonoBehaviour
+{
+    [SerializeField]
+    private List<UISpriteData> mSprites = new List<UISpriteData>();
+
+    public List<UISpriteData> spriteList
+    {
+        get { return mSprites; }
+        set { mSprites = value ?? new List<UISpriteData>(); }
+    }
+
+    public UISpriteData GetSprite(string name)
+    {
+        if (string.IsNullOrEmpty(name))
+        {
+            return null;
+        }
+        foreach (UISpriteData sprite in mSprites)
+        {
+            if (sprite != null && sprite.name == name)
+            {
+                return sprite;
+            }
+        }
+        return null;
+    }
+
+    public List<string> GetListOfSprites()
+    {
+        List<string> names = new List<string>();
+        foreach (UISpriteData sprite in mSprites)
+        {
+            if (sprite != null)
+            {
+                names.Add(sprite.name);
+            }
+        }
+        return names;
+    }
+}
+
+public class UISprite : UIBasicSprite
+{
+    [SerializeField]
+    private UIAtlas mAtlas;
+    [SerializeField]
+    private string mSpriteName;
+
+    public UIAtlas atlas
+    {
+        get { return mAtlas; }
+        set { mAtlas = value; }
+    }
+
+    public string spriteName
+    {
+        get { return mSpriteName; }
+        set { mSpriteName = value; }
+    }
+
+    public UISpriteData GetAtlasSprite()
+    {
+        return mAtlas != null ? mAtlas.GetSprite(mSpriteName) : null;
+    }
+
+    // Takes the sprite's size in its atlas (unchanged when the sprite is not there).
+    public override void MakePixelPerfect()
+    {
+        base.MakePixelPerfect();
+        UISpriteData sprite = GetAtlasSprite();
+        if (sprite != null)
+        {
+            width = sprite.width;
+            height = sprite.height;
+        }
+    }
+}
+
+public class UITexture : UIBasicSprite
+{
+    [SerializeField]
+    private Texture mTexture;
+
+    public Texture mainTexture
+    {
+        get { return mTexture; }
+        set { mTexture = value; }
+    }
+
+    // Takes the texture's size (unchanged without a texture).
+    public override void MakePixelPerfect()
+    {
+        base.MakePixelPerfect();
+        if (mTexture != null)
+        {
+            width = mTexture.width;
+            height = mTexture.height;
+        }
+    }
+}
+
+public class UILabel : UIWidget
+{
+    [SerializeField]
+    private string mText = "";
+
+    public string text
+    {
+        get { return mText; }
+        set { mText = value ?? ""; }
+    }
+}
+
+public class UIPanel : UIRect
+{
+    [SerializeField]
+    private float mAlpha = 1f;
+    [SerializeField]
+    private int mDepth;
+
+    public override float alpha
+    {
+        get { return mAlpha; }
+        set { mAlpha = Mathf.Clamp01(value); }
+    }
+
+    public int depth
+    {
+        get { return mDepth; }
+        set { mDepth = value; }
+    }
+}

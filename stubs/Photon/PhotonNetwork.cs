@@ -1,0 +1,265 @@
+// Stand-in for PUN 1.x's PhotonNetwork: the client API, talking to the in-process server (PhotonServer).
+using System;
+using System.Collections.Generic;
+using ExitGames.Client.Photon;
+using UnityEngine;
+
+public static class PhotonNetwork
+{
+    public static PhotonLogLevel logLevel;
+    public static bool automaticallySyncScene;
+    public static AuthenticationValues AuthValues;
+    public static int sendRate;
+    public static int sendRateOnSerialize;
+    public static string gameVersion;
+
+    private static bool autoJoinLobbyField;
+    private static List<FriendInfo> friendsField;
+
+    static PhotonNetwork()
+    {
+        PhotonServer.EnsureStarted();
+    }
+
+    // Resets the client settings to PUN's defaults (called by PhotonServer on Engine.Resetting).
+    internal static void ResetSettings()
+    {
+        logLevel = PhotonLogLevel.ErrorsOnly;
+        automaticallySyncScene = false;
+        AuthValues = null;
+        sendRate = 20;
+        sendRateOnSerialize = 10;
+        gameVersion = null;
+        autoJoinLobbyField = true;
+        friendsField = null;
+    }
+
+    // ---- State ----
+
+    public static bool autoJoinLobby
+    {
+        get { return autoJoinLobbyField; }
+        set { autoJoinLobbyField = value; }
+    }
+
+    public static bool offlineMode
+    {
+        get { return PhotonServer.offline; }
+        set { PhotonServer.SetOfflineMode(value); }
+    }
+
+    public static bool connected
+    {
+        get { return PhotonServer.offline || PhotonServer.state == PhotonServer.ClientState.Connected; }
+    }
+
+    public static bool connecting
+    {
+        get { return !PhotonServer.offline && PhotonServer.state == PhotonServer.ClientState.Connecting; }
+    }
+
+    public static bool insideLobby
+    {
+        get { return !PhotonServer.offline && PhotonServer.state == PhotonServer.ClientState.Connected && PhotonServer.inLobby; }
+    }
+
+    public static bool inRoom
+    {
+        get { return PhotonServer.currentRoom != null; }
+    }
+
+    public static Room room
+    {
+        get { return PhotonServer.currentRoom; }
+    }
+
+    public static PhotonPlayer player
+    {
+        get { return PhotonServer.localPlayer; }
+    }
+
+    public static string playerName
+    {
+        get { return PhotonServer.localPlayer.name; }
+        set { PhotonServer.localPlayer.name = value; }
+    }
+
+    public static PhotonPlayer masterClient
+    {
+        get
+        {
+            if (PhotonServer.offline)
+            {
+                return PhotonServer.localPlayer;
+            }
+            Room current = PhotonServer.currentRoom;
+            return current == null ? null : PhotonServer.FindPlayerInLocalRoom(current.masterClientId);
+        }
+    }
+
+    public static bool isMasterClient
+    {
+        get
+        {
+            if (PhotonServer.offline)
+            {
+                return true;
+            }
+            Room current = PhotonServer.currentRoom;
+            return current != null && current.masterClientId == PhotonServer.localPlayer.ID;
+        }
+    }
+
+    // The players of the current room by actor ID (just the local player outside a room).
+    public static PhotonPlayer[] playerList
+    {
+        get
+        {
+            Room current = PhotonServer.currentRoom;
+            if (current == null)
+            {
+                return new PhotonPlayer[] { PhotonServer.localPlayer };
+            }
+            List<PhotonPlayer> list = new List<PhotonPlayer>(current.players);
+            list.Sort((a, b) => a.ID.CompareTo(b.ID));
+            return list.ToArray();
+        }
+    }
+
+    public static PhotonPlayer[] otherPlayers
+    {
+        get
+        {
+            List<PhotonPlayer> list = new List<PhotonPlayer>(playerList);
+            list.Remove(PhotonServer.localPlayer);
+            return list.ToArray();
+        }
+    }
+
+    public static List<FriendInfo> Friends
+    {
+        get { return friendsField; }
+        internal set { friendsField = value; }
+    }
+
+    // Server time: the engine clock.
+    public static double time
+    {
+        get { return (double)Time.time; }
+    }
+
+    public static int GetPing()
+    {
+        return PhotonServer.Ping;
+    }
+
+    public static void SendOutgoingCommands()
+    {
+        // Everything is handed to the in-process server as it is called: nothing waits to be sent.
+    }
+
+    // ---- Connection and matchmaking ----
+
+    public static bool ConnectUsingSettings(string gameVersion)
+    {
+        PhotonNetwork.gameVersion = gameVersion;
+        return PhotonServer.Connect();
+    }
+
+    public static void Disconnect()
+    {
+        PhotonServer.DisconnectLocal();
+    }
+
+    public static bool JoinLobby()
+    {
+        return PhotonServer.JoinLobby();
+    }
+
+    public static bool LeaveLobby()
+    {
+        return PhotonServer.LeaveLobby();
+    }
+
+    public static RoomInfo[] GetRoomList()
+    {
+        return PhotonServer.GetRoomList();
+    }
+
+    public static bool CreateRoom(string roomName)
+    {
+        return CreateRoom(roomName, new RoomOptions(), TypedLobby.Default);
+    }
+
+    public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
+    {
+        return PhotonServer.RequestRoom(PhotonServer.RoomRequest.Create, roomName, roomOptions, null, 0);
+    }
+
+    public static bool JoinRoom(string roomName)
+    {
+        return PhotonServer.RequestRoom(PhotonServer.RoomRequest.Join, roomName, null, null, 0);
+    }
+
+    public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
+    {
+        return PhotonServer.RequestRoom(PhotonServer.RoomRequest.JoinOrCreate, roomName, roomOptions, null, 0);
+    }
+
+    public static bool JoinRandomRoom()
+    {
+        return JoinRandomRoom(null, 0);
+    }
+
+    public static bool JoinRandomRoom(Hashtable expectedCustomRoomProperties, byte expectedMaxPlayers)
+    {
+        return PhotonServer.RequestRoom(PhotonServer.RoomRequest.JoinRandom, null, null,
+            expectedCustomRoomProperties, expectedMaxPlayers);
+    }
+
+    public static bool LeaveRoom()
+    {
+        return PhotonServer.LeaveRoom();
+    }
+
+    public static bool SetMasterClient(PhotonPlayer masterClientPlayer)
+    {
+        return PhotonServer.SetMasterClient(masterClientPlayer);
+    }
+
+    public static bool FindFriends(string[] friendsToFind)
+    {
+        return PhotonServer.FindFriends(friendsToFind);
+    }
+
+    // ---- Objects ----
+
+    public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, int group)
+    {
+        return Instantiate(prefabName, position, rotation, group, null);
+    }
+
+    public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, int group,
+        object[] data)
+    {
+        if (PhotonServer.currentRoom == null)
+        {
+            Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Client should be in a room.");
+            return null;
+        }
+        return PhotonServer.InstantiateFor(PhotonServer.localPlayer, prefabName, position, rotation, data);
+    }
+
+    // ---- Levels ----
+
+    public static void LoadLevel(string levelName)
+    {
+        Application.LoadLevel(levelName);
+    }
+
+    public static void LoadLevel(int levelNumber)
+    {
+        // Scenes are registered by name only (there are no build settings to number them).
+        Debug.LogError("PhotonNetwork.LoadLevel(" + levelNumber + "): scenes can only be loaded by name here.");
+    }
+}

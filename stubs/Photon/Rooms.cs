@@ -1,0 +1,234 @@
+// Stand-in for PUN 1.x's RoomInfo, Room, RoomOptions, TypedLobby, FriendInfo and AuthenticationValues.
+using System.Collections.Generic;
+using ExitGames.Client.Photon;
+
+public class RoomInfo
+{
+    protected string nameField;
+    protected Hashtable customPropertiesField = new Hashtable();
+    protected bool openField = true;
+    protected bool visibleField = true;
+    protected int maxPlayersField;
+    protected int playerCountField;
+
+    protected RoomInfo(string roomName)
+    {
+        nameField = roomName;
+    }
+
+    // A snapshot as the lobby lists it: only the custom properties listed for the lobby.
+    internal RoomInfo(string roomName, Hashtable lobbyProperties, int playerCount, int maxPlayers, bool open,
+        bool visible)
+    {
+        nameField = roomName;
+        customPropertiesField = lobbyProperties;
+        playerCountField = playerCount;
+        maxPlayersField = maxPlayers;
+        openField = open;
+        visibleField = visible;
+    }
+
+    public string name
+    {
+        get { return nameField; }
+    }
+
+    public int playerCount
+    {
+        get { return playerCountField; }
+    }
+
+    public int maxPlayers
+    {
+        get { return maxPlayersField; }
+    }
+
+    public bool open
+    {
+        get { return openField; }
+    }
+
+    public bool visible
+    {
+        get { return visibleField; }
+    }
+
+    public Hashtable customProperties
+    {
+        get { return customPropertiesField; }
+    }
+
+    public override string ToString()
+    {
+        return string.Format("Room: '{0}' {1},{2} {3}/{4} players.", nameField, visibleField ? "visible" : "hidden",
+            openField ? "open" : "closed", playerCountField, maxPlayersField);
+    }
+
+    public string ToStringFull()
+    {
+        return ToString() + "\ncustomProps: " + customPropertiesField.ToStringFull();
+    }
+}
+
+// A room on the in-process server; PhotonNetwork.room is the room the local client is in.
+public class Room : RoomInfo
+{
+    internal readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
+    internal int masterClientId;
+    internal int nextActorId = 1;
+    internal bool isOffline;
+    internal string[] lobbyKeys = new string[0];
+
+    internal Room(string roomName, RoomOptions options) : base(roomName)
+    {
+        if (options != null)
+        {
+            maxPlayersField = options.maxPlayers;
+            openField = options.isOpen;
+            visibleField = options.isVisible;
+            if (options.customRoomPropertiesForLobby != null)
+            {
+                lobbyKeys = (string[])options.customRoomPropertiesForLobby.Clone();
+            }
+            PhotonServer.MergeProperties(customPropertiesField, options.customRoomProperties);
+        }
+    }
+
+    public new int playerCount
+    {
+        get { return players.Count; }
+    }
+
+    public new bool open
+    {
+        get { return openField; }
+        set
+        {
+            openField = value;
+            PhotonServer.RoomListChanged();
+        }
+    }
+
+    public new bool visible
+    {
+        get { return visibleField; }
+        set
+        {
+            visibleField = value;
+            PhotonServer.RoomListChanged();
+        }
+    }
+
+    public new int maxPlayers
+    {
+        get { return maxPlayersField; }
+        set
+        {
+            maxPlayersField = value < 0 ? 0 : (value > 255 ? 255 : value);
+            PhotonServer.RoomListChanged();
+        }
+    }
+
+    public string[] propertiesListedInLobby
+    {
+        get { return lobbyKeys; }
+    }
+
+    // Merges the string-keyed entries (a null value removes the key); every client in the room is told.
+    public void SetCustomProperties(Hashtable propertiesToSet)
+    {
+        if (!ReferenceEquals(this, PhotonNetwork.room))
+        {
+            UnityEngine.Debug.LogError("Room.SetCustomProperties() can only be called for the room the client is in: "
+                + nameField);
+            return;
+        }
+        PhotonServer.ApplyRoomProperties(this, propertiesToSet);
+    }
+
+    internal void UpdatePlayerCount()
+    {
+        playerCountField = players.Count;
+    }
+
+    internal RoomInfo Snapshot()
+    {
+        Hashtable lobbyProperties = new Hashtable();
+        foreach (string key in lobbyKeys)
+        {
+            object value;
+            if (key != null && customPropertiesField.TryGetValue(key, out value))
+            {
+                lobbyProperties[key] = value;
+            }
+        }
+        return new RoomInfo(nameField, lobbyProperties, players.Count, maxPlayersField, openField, visibleField);
+    }
+}
+
+public class RoomOptions
+{
+    public bool isVisible = true;
+    public bool isOpen = true;
+    public byte maxPlayers;
+    public bool cleanupCacheOnLeave = true;
+    public Hashtable customRoomProperties;
+    public string[] customRoomPropertiesForLobby = new string[0];
+}
+
+public enum LobbyType
+{
+    Default,
+    SqlLobby
+}
+
+public class TypedLobby
+{
+    public static readonly TypedLobby Default = new TypedLobby();
+
+    public string Name;
+    public LobbyType Type;
+
+    public TypedLobby()
+    {
+        Name = "";
+        Type = LobbyType.Default;
+    }
+
+    public TypedLobby(string name, LobbyType type)
+    {
+        Name = name;
+        Type = type;
+    }
+}
+
+public class FriendInfo
+{
+    public string Name { get; internal set; }
+    public bool IsOnline { get; internal set; }
+    public string Room { get; internal set; }
+
+    public bool IsInRoom
+    {
+        get { return IsOnline && !string.IsNullOrEmpty(Room); }
+    }
+
+    public override string ToString()
+    {
+        return string.Format("{0}\t is: {1}", Name, !IsOnline ? "offline" : (IsInRoom ? "playing" : "on master"));
+    }
+}
+
+public class AuthenticationValues
+{
+    public string UserId { get; set; }
+
+    public AuthenticationValues()
+    {
+    }
+
+    public AuthenticationValues(string userId)
+    {
+        UserId = userId;
+    }
+}

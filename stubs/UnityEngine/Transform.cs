@@ -1,0 +1,345 @@
+// Stand-in for the Unity engine (UnityEngine): Transform, a hierarchy of local position/rotation/scale with world values derived.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum Space
+    {
+        World = 0,
+        Self = 1
+    }
+
+    public class Transform : Component, IEnumerable
+    {
+        internal readonly List<Transform> children = new List<Transform>();
+        private Transform parentTransform;
+        private Vector3 localPos = Vector3.zero;
+        private Quaternion localRot = Quaternion.identity;
+        private Vector3 localScl = Vector3.one;
+
+        internal Transform()
+        {
+        }
+
+        public Transform parent
+        {
+            get { return parentTransform; }
+            set { SetParent(value, true); }
+        }
+
+        public void SetParent(Transform parent)
+        {
+            SetParent(parent, true);
+        }
+
+        public void SetParent(Transform newParent, bool worldPositionStays)
+        {
+            if (newParent == parentTransform)
+            {
+                return;
+            }
+            for (Transform t = newParent; t != null; t = t.parentTransform)
+            {
+                if (t == this)
+                {
+                    Debug.LogError("Cannot make " + name + " a child of its own child");
+                    return;
+                }
+            }
+            Vector3 worldPos = position;
+            Quaternion worldRot = rotation;
+            Vector3 worldScale = lossyScale;
+            if (parentTransform != null)
+            {
+                parentTransform.children.Remove(this);
+            }
+            parentTransform = newParent;
+            if (newParent != null)
+            {
+                newParent.children.Add(this);
+            }
+            if (worldPositionStays)
+            {
+                position = worldPos;
+                rotation = worldRot;
+                Vector3 ps = newParent != null ? newParent.lossyScale : Vector3.one;
+                localScl = new Vector3(Div(worldScale.x, ps.x), Div(worldScale.y, ps.y), Div(worldScale.z, ps.z));
+            }
+            if (gameObject != null)
+            {
+                gameObject.RefreshHierarchy();
+            }
+        }
+
+        // Used while cloning: attach without keeping world values and without lifecycle.
+        internal void AttachRaw(Transform newParent)
+        {
+            parentTransform = newParent;
+            newParent.children.Add(this);
+        }
+
+        internal void DetachFromParent()
+        {
+            if (parentTransform != null)
+            {
+                parentTransform.children.Remove(this);
+                parentTransform = null;
+            }
+        }
+
+        private static float Div(float a, float b)
+        {
+            return b == 0f ? a : a / b;
+        }
+
+        public Vector3 localPosition
+        {
+            get { return localPos; }
+            set { localPos = value; }
+        }
+
+        public Quaternion localRotation
+        {
+            get { return localRot; }
+            set { localRot = value; }
+        }
+
+        public Vector3 localScale
+        {
+            get { return localScl; }
+            set { localScl = value; }
+        }
+
+        public Vector3 localEulerAngles
+        {
+            get { return localRot.eulerAngles; }
+            set { localRot = Quaternion.Euler(value); }
+        }
+
+        public Vector3 position
+        {
+            get { return parentTransform == null ? localPos : parentTransform.TransformPoint(localPos); }
+            set { localPos = parentTransform == null ? value : parentTransform.InverseTransformPoint(value); }
+        }
+
+        public Quaternion rotation
+        {
+            get { return parentTransform == null ? localRot : parentTransform.rotation * localRot; }
+            set { localRot = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
+        }
+
+        public Vector3 eulerAngles
+        {
+            get { return rotation.eulerAngles; }
+            set { rotation = Quaternion.Euler(value); }
+        }
+
+        public Vector3 lossyScale
+        {
+            get
+            {
+                if (parentTransform == null)
+                {
+                    return localScl;
+                }
+                return Vector3.Scale(parentTransform.lossyScale, localScl);
+            }
+        }
+
+        public Vector3 forward
+        {
+            get { return rotation * Vector3.forward; }
+            set { rotation = Quaternion.LookRotation(value); }
+        }
+
+        public Vector3 up
+        {
+            get { return rotation * Vector3.up; }
+            set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
+        }
+
+        public Vector3 right
+        {
+            get { return rotation * Vector3.right; }
+            set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
+        }
+
+        public Transform root
+        {
+            get
+            {
+                Transform t = this;
+                while (t.parentTransform != null)
+                {
+                    t = t.parentTransform;
+                }
+                return t;
+            }
+        }
+
+        public int childCount
+        {
+            get { return children.Count; }
+        }
+
+        public Transform GetChild(int index)
+        {
+            return children[index];
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return new List<Transform>(children).GetEnumerator();
+        }
+
+        public bool IsChildOf(Transform parent)
+        {
+            for (Transform t = this; t != null; t = t.parentTransform)
+            {
+                if (t == parent)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        // Finds a child by name, or by a path "a/b" below this transform.
+        public Transform Find(string name)
+        {
+            Transform t = this;
+            foreach (string part in name.Split('/'))
+            {
+                if (part.Length == 0)
+                {
+                    continue;
+                }
+                Transform next = null;
+                foreach (Transform child in t.children)
+                {
+                    if (child.name == part)
+                    {
+                        next = child;
+                        break;
+                    }
+                }
+                if (next == null)
+                {
+                    return null;
+                }
+                t = next;
+            }
+            return t;
+        }
+
+        public Transform FindChild(string name)
+        {
+            return Find(name);
+        }
+
+        public void DetachChildren()
+        {
+            foreach (Transform child in children.ToArray())
+            {
+                child.parent = null;
+            }
+        }
+
+        public Vector3 TransformPoint(Vector3 point)
+        {
+            Vector3 p = localPos + localRot * Vector3.Scale(localScl, point);
+            return parentTransform == null ? p : parentTransform.TransformPoint(p);
+        }
+
+        public Vector3 InverseTransformPoint(Vector3 point)
+        {
+            Vector3 p = parentTransform == null ? point : parentTransform.InverseTransformPoint(point);
+            Vector3 q = Quaternion.Inverse(localRot) * (p - localPos);
+            return new Vector3(Div(q.x, localScl.x), Div(q.y, localScl.y), Div(q.z, localScl.z));
+        }
+
+        public Vector3 TransformDirection(Vector3 direction)
+        {
+            return rotation * direction;
+        }
+
+        public Vector3 InverseTransformDirection(Vector3 direction)
+        {
+            return Quaternion.Inverse(rotation) * direction;
+        }
+
+        // Rotates around an axis in local space (Space.Self) or world space.
+        public void Rotate(Vector3 axis, float angle)
+        {
+            Rotate(axis, angle, Space.Self);
+        }
+
+        public void Rotate(Vector3 axis, float angle, Space relativeTo)
+        {
+            ApplyRotation(Quaternion.AngleAxis(angle, axis), relativeTo);
+        }
+
+        public void Rotate(Vector3 eulerAngles)
+        {
+            Rotate(eulerAngles, Space.Self);
+        }
+
+        public void Rotate(Vector3 eulerAngles, Space relativeTo)
+        {
+            ApplyRotation(Quaternion.Euler(eulerAngles), relativeTo);
+        }
+
+        private void ApplyRotation(Quaternion turn, Space relativeTo)
+        {
+            if (relativeTo == Space.Self)
+            {
+                localRot = localRot * turn;
+            }
+            else
+            {
+                rotation = turn * rotation;
+            }
+        }
+
+        public void Rotate(float xAngle, float yAngle, float zAngle)
+        {
+            localRot = localRot * Quaternion.Euler(xAngle, yAngle, zAngle);
+        }
+
+        // Moves in local space (Space.Self).
+        public void Translate(Vector3 translation)
+        {
+            Translate(translation, Space.Self);
+        }
+
+        public void Translate(Vector3 translation, Space relativeTo)
+        {
+            position = position + (relativeTo == Space.Self ? TransformDirection(translation) : translation);
+        }
+
+        public void Translate(float x, float y, float z)
+        {
+            Translate(new Vector3(x, y, z));
+        }
+
+        public void LookAt(Vector3 worldPosition)
+        {
+            LookAt(worldPosition, Vector3.up);
+        }
+
+        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        {
+            Vector3 dir = worldPosition - position;
+            if (dir.sqrMagnitude > 0f)
+            {
+                rotation = Quaternion.LookRotation(dir, worldUp);
+            }
+        }
+
+        public void LookAt(Transform target)
+        {
+            LookAt(target.position, Vector3.up);
+        }
+    }
+}
