@@ -50,11 +50,11 @@ public class CarButtonBehaviour : MonoBehaviour {
 
     public void EnableButton()
     {
-        GetComponent<BoxCollider>().enabled = false;
+        GetComponent<BoxCollider>().enabled = true;
     }
 
     public void DisableButton()
     {
-        GetComponent<BoxCollider>().enabled = true;
+        GetComponent<BoxCollider>().enabled = false;
     }
 }
