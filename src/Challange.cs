@@ -231,7 +231,7 @@ public class Challange : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A circuit is completed when it has any best time, or for crashable challenges when the
+	/// A circuit is completed when it has any best time (a best speed for radar), or for crashable challenges when the
 	/// stored crash count reaches CRASHABLE_MINIMUM_SCORE; earnProportion is its inverse.
 	/// </summary>
 	public void LoadCircuitPlayerPref(ChallangeCircuit circuit)
@@ -248,7 +248,7 @@ public class Challange : MonoBehaviour
 		}
 		else
 		{
-			circuit.completed = _playerPref.bestTime > 0 ? true : false;
+			circuit.completed = (type == ChallangeType.Radar ? _playerPref.totalSpeed : _playerPref.bestTime) > 0 ? true : false;
 		}
 
 		circuit.earnProportion = circuit.completed ? false : true;
