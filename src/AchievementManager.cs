@@ -160,6 +160,15 @@ public class AchievementManager : MySingleton<AchievementManager>
 	
 	public bool ApplyAchivement (Achievement achievement)
 	{
+		if(CanClaimReward(achievement))
+		{
+			SettingsManager.SetAchievement(achievement.ToString (), 1);
+			BillingManager.CreditBalance(internMoneyDictionary[achievement]);
+			ManagePnAchievement();
+			CheckIfCategoryCompleted(achievement);
+			return true;
+		}
+		
 		return false;
 	}
 	
@@ -187,8 +196,8 @@ public class AchievementManager : MySingleton<AchievementManager>
 		{
 			categoriesCompleted [category] = true;
 			
-			// Raising the event with no subscriber throws a NullReferenceException.
-			AchievementCategoryCompleted (category);
+			if(AchievementCategoryCompleted != null)
+				AchievementCategoryCompleted (category);
 			
 			SettingsManager.SetAchievementCategory(category.ToString ());
 		}
