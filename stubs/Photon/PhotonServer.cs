@@ -461,8 +461,17 @@ public static class PhotonServer
         {
             return;
         }
-        ServerDisconnectLocal();
-        Callback("OnDisconnectedFromPhoton");
+        // Online the client leaves its room and the server on the next frame, as PUN completes it.
+        int gen = generation;
+        Enqueue(() =>
+        {
+            if (gen != generation)
+            {
+                return;
+            }
+            ServerDisconnectLocal();
+            Engine.SendToAll("OnDisconnectedFromPhoton");
+        });
     }
 
     internal static void SetOfflineMode(bool value)

@@ -97,9 +97,13 @@ namespace GaldaRa.Network.Minigames
             pnFinalResults.gameObject.SetActive(true);
         }
 
+        /// <summary>
+        /// The round's results go, the winner's notice with them.
+        /// </summary>
         public void HideFinalResultPanel()
         {
             pnFinalResults.gameObject.SetActive(false);
+            pnPlayerWon.SetActive(false);
         }
 
         public void SetFinalResultTextData(int position, int reward)

@@ -17,11 +17,14 @@ namespace GaldaRa.Network.Minigames
         }
 
         /// <summary>
-        /// Where the cars stand at the start, one car slot each.
+        /// Where the cars stand at the start; car slot i stands on spawn point i.
         /// </summary>
         public Transform[] spawnPoints = new Transform[0];
 
-        protected Transform[] playerCars = new Transform[0];
+        /// <summary>
+        /// The car slots of a race, as many as the scene gives.
+        /// </summary>
+        public Transform[] playerCars = new Transform[0];
 
         /// <summary>
         /// The local player has finished the minigame.
@@ -73,11 +76,11 @@ namespace GaldaRa.Network.Minigames
         }
 
         /// <summary>
-        /// Empty car slots, one a spawn point.
+        /// Empties the car slots.
         /// </summary>
         protected virtual void PrepareCarsToStart()
         {
-            playerCars = new Transform[spawnPoints.Length];
+            Array.Clear(playerCars, 0, playerCars.Length);
         }
 
         protected virtual void StartGame()
