@@ -24,12 +24,14 @@ public class RacingRoundTests : EngineTest
     {
         foreach (FieldInfo f in c.GetType().GetFields())
         {
-            if (f.GetValue(c) != null && !f.GetValue(c).Equals(null)) continue;
-            GameObject go = Child(c.transform, f.Name);
-            go.SetActive(active);
-            if (f.FieldType == typeof(GameObject)) f.SetValue(c, go);
-            else if (f.FieldType == typeof(Transform)) f.SetValue(c, go.transform);
-            else if (typeof(Component).IsAssignableFrom(f.FieldType)) f.SetValue(c, go.AddComponent(f.FieldType));
+            bool part = f.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(f.FieldType);
+            if (part && !f.Name.StartsWith("current") && (f.GetValue(c) == null || f.GetValue(c).Equals(null)))
+            {
+                GameObject go = Child(c.transform, f.Name);
+                go.SetActive(active);
+                Transform t = go.transform;
+                f.SetValue(c, f.FieldType == typeof(GameObject) ? go : f.FieldType == typeof(Transform) ? t : go.AddComponent(f.FieldType));
+            }
         }
     }
 
@@ -42,7 +44,7 @@ public class RacingRoundTests : EngineTest
         manager.gameLogic = new GameObject("GameLogic").AddComponent<GameLogic>();
         GUIGameLogic guiGame = new GameObject("GUI").AddComponent<GUIGameLogic>();
         guiGame.gameObject.AddComponent<Camera>();
-        Fill(guiGame);
+        Fill(guiGame, true);
         Fill(guiGame.pnChat.AddComponent<ChatPanel>());
         manager.guiGameLogic = guiGame;
         GameObject panel = Child(guiGame.miniGamesParent, "pnRacingMiniGame");
@@ -64,10 +66,12 @@ public class RacingRoundTests : EngineTest
         car.AddComponent<CarControl>();
         car.AddComponent<CarLogic>().airState = 1;
         CarVisuals visuals = car.AddComponent<CarVisuals>();
+        visuals.colliderBase = Child(car.transform, "collider").AddComponent<BoxCollider>();
         Fill(visuals, true);
         Child(visuals.exteriorRoot.transform, "body").layer = LayerMask.NameToLayer("RemoteCar");
-        visuals.colliderBase = Child(car.transform, "collider").AddComponent<BoxCollider>();
-        car.AddComponent<CarCameras>().FixedCameras = new[] { Child(car.transform, "cam").AddComponent<Camera>() };
+        Camera cam = Child(car.transform, "cam").AddComponent<Camera>();
+        cam.cullingMask = 0;
+        car.AddComponent<CarCameras>().FixedCameras = new[] { cam };
         car.AddComponent<NetworkCarRadarMarker>();
         car.AddComponent<NetworkCarInstantiater>();
 
@@ -118,7 +122,10 @@ public class RacingRoundTests : EngineTest
     {
         PhotonPlayer p = PhotonServer.AddRemotePlayer(name, name, ROOM);
         PhotonServer.Instantiate(p, "NetworkCarInstantiater", Vector3.zero, Quaternion.identity);
-        if (ready) SetReady(p, true);
+        if (ready)
+        {
+            SetReady(p, true);
+        }
         return p;
     }
 
@@ -198,7 +205,7 @@ public class RacingRoundTests : EngineTest
         Assert.False(gui.pnFinalResults.gameObject.activeSelf);
         Assert.Equal(50m, Unibiller.GetCurrencyBalance("credits"));
         NoErrors();
-        }
+    }
 
     [Theory]
     [InlineData(0, false, true, 50)]
@@ -242,8 +249,14 @@ public class RacingRoundTests : EngineTest
         Join();
         PhotonPlayer bob = AddPlayer("Bob");
         Run(3);
-        if (leaves) PhotonServer.RemoveRemotePlayer(bob);
-        else SetReady(bob, false);
+        if (leaves)
+        {
+            PhotonServer.RemoveRemotePlayer(bob);
+        }
+        else
+        {
+            SetReady(bob, false);
+        }
         Run(12);
         Assert.Equal(Phase.Waiting, race.currentPhase);
         Assert.False(gui.pnWaitCountdown.activeSelf);
