@@ -280,9 +280,8 @@ namespace GaldaRa.Network
             {
                 pos = Manager.Instance.connection.reconnectionData.position;
                 rot = Manager.Instance.connection.reconnectionData.rotation;
-                // The stored reconnection data is replaced with this component's transform, not
-                // the restored car position.
-                Manager.Instance.connection.reconnectionData = new Connection.ReconnectData(Manager.Instance.networkRooms.currentRoom.name, Manager.Instance.networkGame.miniGameSelected, this.transform.position, this.transform.rotation);
+                // The stored reconnection data keeps the restored car position, in the current room.
+                Manager.Instance.connection.reconnectionData = new Connection.ReconnectData(Manager.Instance.networkRooms.currentRoom.name, Manager.Instance.networkGame.miniGameSelected, pos, rot);
                 Manager.Instance.connection.connectionLost = false;
             }
             else

@@ -353,6 +353,8 @@ namespace GaldaRa.Network
 			// The version string keeps players on different builds apart; clients only meet others
 			// that use the same serverVersion.
 			PhotonNetwork.ConnectUsingSettings(serverVersion);
+			// Published as a player property, read by NetworkVersion on the other clients.
+			PhotonNetwork.player.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { NetworkVersion.VERSION_KEY, serverVersion } });
 		}
 		
 		public void Disconnect()
