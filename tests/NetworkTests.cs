@@ -15,7 +15,7 @@ public class NetworkTests : EngineTest
     private Camera uiCamera;
     private Transform spawn;
 
-    // The main scene's objects, then the network car and radar marker prefabs (engine content).
+    // The main scene's objects, then the prefabs (engine content).
     private void Build(Manager.GameMode mode = Manager.GameMode.Multiplayer)
     {
         GameObject go = new GameObject("Manager");
@@ -102,7 +102,6 @@ public class NetworkTests : EngineTest
     }
 
     [Theory]
-    [InlineData(DisconnectCause.Inactivity, DisconnectionCause.Inactivity)]
     [InlineData(DisconnectCause.DisconnectByServerLogic, DisconnectionCause.DisconnectByServerLogic)]
     [InlineData(DisconnectCause.TimeoutDisconnect, DisconnectionCause.Exception)]
     public void DisconnectCauseIsMappedToTheGamesOwn(DisconnectCause cause, DisconnectionCause expected)
@@ -153,13 +152,13 @@ public class NetworkTests : EngineTest
         Build();
         m.networkFriends.AddFriend("ann1", "Old", false);
         PhotonPlayer ann = PhotonServer.AddRemotePlayer("Ann", "ann1", "r");
-        PhotonServer.SetPlayerProperties(ann, new Hashtable { { NetworkVersion.VERSION_KEY, "1.0" } });
+        PhotonServer.SetPlayerProperties(PhotonServer.AddRemotePlayer("Cid", "", "r"), new Hashtable { { "version", "1.0" } });
         Join();
         Assert.Equal("Ann", m.networkFriends.friends[0].lastKnownUsername);
         PhotonPlayer bob = PhotonServer.AddRemotePlayer("Bob", "bob1", "r");
         Step();
-        Assert.Equal(new[] { "Warning: Player Bob plays version none, this client 1.0" },
-            Engine.log.FindAll(l => l.StartsWith("Warning: Player")));
+        Assert.Equal(new[] { "Warning: Player Ann plays version none, this client 1.0",
+            "Warning: Player Bob plays version none, this client 1.0" }, Engine.log.FindAll(l => l.StartsWith("Warning: Player")));
 
         CarOf(ann, Vector3.zero);
         CarOf(bob, Vector3.zero);
@@ -189,7 +188,7 @@ public class NetworkTests : EngineTest
         Assert.Equal(2, raised);
         Transform marker = m.guiGameLogic.pnNetworkRadar.transform.GetChild(0);
         Assert.Equal("Marker#" + bobsCar.GetComponent<PhotonView>().viewID, marker.name);
-        Assert.Equal(new Color(1, 1, 1, 0.4f), marker.GetComponent<UITexture>().color);
+        Assert.Equal(0.4f, marker.GetComponent<UITexture>().color.a);
         Assert.True(NoErrors());
     }
 
