@@ -43,31 +43,21 @@ public static class Extensions
 
 public enum PhotonTargets
 {
-    All,
-    Others,
-    MasterClient,
-    AllBuffered,
-    OthersBuffered,
-    AllViaServer,
-    AllBufferedViaServer
+    All
 }
 
 public enum PhotonLogLevel
 {
-    ErrorsOnly,
-    Informational,
-    Full
+    ErrorsOnly
 }
 
 // PUN 1.x causes, plus Inactivity and LatencyTooHigh which the game's code names.
 public enum DisconnectCause
 {
     ExceptionOnConnect,
-    SecurityExceptionOnConnect,
     TimeoutDisconnect,
     DisconnectByClientTimeout,
     InternalReceiveException,
-    DisconnectByServer,
     DisconnectByServerTimeout,
     DisconnectByServerLogic,
     DisconnectByServerUserLimit,
@@ -75,7 +65,6 @@ public enum DisconnectCause
     InvalidRegion,
     MaxCcuReached,
     InvalidAuthentication,
-    AuthenticationTicketExpired,
     Inactivity,
     LatencyTooHigh
 }

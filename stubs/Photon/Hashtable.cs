@@ -39,10 +39,5 @@ namespace ExitGames.Client.Photon
             }
             return copy;
         }
-
-        public override string ToString()
-        {
-            return Extensions.ToStringFull(this);
-        }
     }
 }

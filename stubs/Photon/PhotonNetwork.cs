@@ -1,17 +1,12 @@
 // Stand-in for PUN 1.x's PhotonNetwork: the client API, talking to the in-process server (PhotonServer).
-using System;
 using System.Collections.Generic;
 using ExitGames.Client.Photon;
 using UnityEngine;
 
 public static class PhotonNetwork
 {
-    public static PhotonLogLevel logLevel;
-    public static bool automaticallySyncScene;
-    public static AuthenticationValues AuthValues;
     public static int sendRate;
     public static int sendRateOnSerialize;
-    public static string gameVersion;
 
     private static bool autoJoinLobbyField;
     private static List<FriendInfo> friendsField;
@@ -24,12 +19,8 @@ public static class PhotonNetwork
     // Resets the client settings to PUN's defaults (called by PhotonServer on Engine.Resetting).
     internal static void ResetSettings()
     {
-        logLevel = PhotonLogLevel.ErrorsOnly;
-        automaticallySyncScene = false;
-        AuthValues = null;
         sendRate = 20;
         sendRateOnSerialize = 10;
-        gameVersion = null;
         autoJoinLobbyField = true;
         friendsField = null;
     }
@@ -78,25 +69,6 @@ public static class PhotonNetwork
         get { return PhotonServer.localPlayer; }
     }
 
-    public static string playerName
-    {
-        get { return PhotonServer.localPlayer.name; }
-        set { PhotonServer.localPlayer.name = value; }
-    }
-
-    public static PhotonPlayer masterClient
-    {
-        get
-        {
-            if (PhotonServer.offline)
-            {
-                return PhotonServer.localPlayer;
-            }
-            Room current = PhotonServer.currentRoom;
-            return current == null ? null : PhotonServer.FindPlayerInLocalRoom(current.masterClientId);
-        }
-    }
-
     public static bool isMasterClient
     {
         get
@@ -122,16 +94,6 @@ public static class PhotonNetwork
             }
             List<PhotonPlayer> list = new List<PhotonPlayer>(current.players);
             list.Sort((a, b) => a.ID.CompareTo(b.ID));
-            return list.ToArray();
-        }
-    }
-
-    public static PhotonPlayer[] otherPlayers
-    {
-        get
-        {
-            List<PhotonPlayer> list = new List<PhotonPlayer>(playerList);
-            list.Remove(PhotonServer.localPlayer);
             return list.ToArray();
         }
     }
@@ -162,18 +124,12 @@ public static class PhotonNetwork
 
     public static bool ConnectUsingSettings(string gameVersion)
     {
-        PhotonNetwork.gameVersion = gameVersion;
         return PhotonServer.Connect();
     }
 
     public static void Disconnect()
     {
         PhotonServer.DisconnectLocal();
-    }
-
-    public static bool JoinLobby()
-    {
-        return PhotonServer.JoinLobby();
     }
 
     public static bool LeaveLobby()
@@ -186,19 +142,9 @@ public static class PhotonNetwork
         return PhotonServer.GetRoomList();
     }
 
-    public static bool CreateRoom(string roomName)
-    {
-        return CreateRoom(roomName, new RoomOptions(), TypedLobby.Default);
-    }
-
     public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
     {
         return PhotonServer.RequestRoom(PhotonServer.RoomRequest.Create, roomName, roomOptions, null, 0);
-    }
-
-    public static bool JoinRoom(string roomName)
-    {
-        return PhotonServer.RequestRoom(PhotonServer.RoomRequest.Join, roomName, null, null, 0);
     }
 
     public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
@@ -234,11 +180,6 @@ public static class PhotonNetwork
 
     // ---- Objects ----
 
-    public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, int group)
-    {
-        return Instantiate(prefabName, position, rotation, group, null);
-    }
-
     public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, int group,
         object[] data)
     {
@@ -247,7 +188,7 @@ public static class PhotonNetwork
             Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Client should be in a room.");
             return null;
         }
-        return PhotonServer.InstantiateFor(PhotonServer.localPlayer, prefabName, position, rotation, data);
+        return PhotonServer.InstantiateFor(PhotonServer.localPlayer, prefabName, position, rotation);
     }
 
     // ---- Levels ----

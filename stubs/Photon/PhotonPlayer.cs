@@ -29,15 +29,6 @@ public class PhotonPlayer
     public string name
     {
         get { return nameField; }
-        set
-        {
-            if (!isLocal)
-            {
-                UnityEngine.Debug.LogError("Error: Cannot change the name of a remote player!");
-                return;
-            }
-            nameField = value ?? "";
-        }
     }
 
     public string userId
@@ -53,17 +44,6 @@ public class PhotonPlayer
     public Hashtable customProperties
     {
         get { return customPropertiesField; }
-    }
-
-    // Custom properties plus the name under key (byte)255, as PUN reports them.
-    public Hashtable allProperties
-    {
-        get
-        {
-            Hashtable all = (Hashtable)customPropertiesField.Clone();
-            all[(byte)255] = nameField;
-            return all;
-        }
     }
 
     // Merges the string-keyed entries (a null value removes the key); every client in the room is told.

@@ -18,75 +18,29 @@ public static class PhotonServer
     internal enum RoomRequest
     {
         Create,
-        Join,
         JoinOrCreate,
         JoinRandom
-    }
-
-    // An RPC the local client sent to the others (target player set when it went to one player).
-    public sealed class SentRpc
-    {
-        public readonly int viewID;
-        public readonly string methodName;
-        public readonly PhotonTargets target;
-        public readonly PhotonPlayer targetPlayer;
-        public readonly object[] parameters;
-        public readonly double timestamp;
-
-        internal SentRpc(int viewID, string methodName, PhotonTargets target, PhotonPlayer targetPlayer,
-            object[] parameters, double timestamp)
-        {
-            this.viewID = viewID;
-            this.methodName = methodName;
-            this.target = target;
-            this.targetPlayer = targetPlayer;
-            this.parameters = parameters;
-            this.timestamp = timestamp;
-        }
-
-        public override string ToString()
-        {
-            return string.Format("RPC {0} on view {1} to {2}: [{3}]", methodName, viewID,
-                targetPlayer != null ? targetPlayer.ToString() : target.ToString(), string.Join(", ", parameters));
-        }
     }
 
     // What one local view wrote in OnPhotonSerializeView at a frame end.
     public sealed class SentState
     {
-        public readonly int viewID;
         public readonly object[] values;
-        public readonly double timestamp;
 
-        internal SentState(int viewID, object[] values, double timestamp)
+        internal SentState(object[] values)
         {
-            this.viewID = viewID;
             this.values = values;
-            this.timestamp = timestamp;
         }
     }
 
     // A network object the local client instantiated (the others get it too).
     public sealed class SentInstantiation
     {
-        public readonly string prefabName;
-        public readonly int[] viewIDs;
         public readonly Vector3 position;
-        public readonly Quaternion rotation;
-        public readonly object[] data;
-        public readonly double timestamp;
-        public readonly GameObject gameObject;
 
-        internal SentInstantiation(string prefabName, int[] viewIDs, Vector3 position, Quaternion rotation,
-            object[] data, double timestamp, GameObject gameObject)
+        internal SentInstantiation(Vector3 position)
         {
-            this.prefabName = prefabName;
-            this.viewIDs = viewIDs;
             this.position = position;
-            this.rotation = rotation;
-            this.data = data;
-            this.timestamp = timestamp;
-            this.gameObject = gameObject;
         }
     }
 
@@ -103,13 +57,11 @@ public static class PhotonServer
     private const short GameFull = 32765;
     private const short GameClosed = 32764;
     private const short NoRandomMatchFound = 32760;
-    private const short GameDoesNotExist = 32758;
 
     // ---- Server state ----
     private static readonly List<Room> rooms = new List<Room>();
     private static readonly List<PhotonPlayer> remotePlayers = new List<PhotonPlayer>();
     private static readonly List<Instantiated> instantiated = new List<Instantiated>();
-    private static readonly List<SentRpc> sentRpcs = new List<SentRpc>();
     private static readonly List<SentState> sentStates = new List<SentState>();
     private static readonly List<SentInstantiation> sentInstantiations = new List<SentInstantiation>();
     private static readonly List<Action> pending = new List<Action>();
@@ -145,7 +97,6 @@ public static class PhotonServer
         rooms.Clear();
         remotePlayers.Clear();
         instantiated.Clear();
-        sentRpcs.Clear();
         sentStates.Clear();
         sentInstantiations.Clear();
         pending.Clear();
@@ -165,11 +116,6 @@ public static class PhotonServer
 
     // ==== Host-facing: the server side, other players ====
 
-    public static List<SentRpc> SentRpcs
-    {
-        get { return sentRpcs; }
-    }
-
     public static List<SentState> SentStates
     {
         get { return sentStates; }
@@ -178,17 +124,6 @@ public static class PhotonServer
     public static List<SentInstantiation> SentInstantiations
     {
         get { return sentInstantiations; }
-    }
-
-    // The online rooms (the local client's offline room is not on the server).
-    public static Room[] Rooms
-    {
-        get { return rooms.ToArray(); }
-    }
-
-    public static PhotonPlayer[] RemotePlayers
-    {
-        get { return remotePlayers.ToArray(); }
     }
 
     public static Room FindRoom(string name)
@@ -256,17 +191,6 @@ public static class PhotonServer
         remotePlayers.Remove(player);
     }
 
-    // The remote player leaves its room, if any, and joins the named one (null: stays out of rooms).
-    public static void MoveRemotePlayer(PhotonPlayer player, string roomName)
-    {
-        CheckRemote(player);
-        ServerLeave(player);
-        if (roomName != null)
-        {
-            JoinAsRemote(player, roomName);
-        }
-    }
-
     public static void SetPlayerProperties(PhotonPlayer player, Hashtable properties)
     {
         CheckRemote(player);
@@ -306,7 +230,7 @@ public static class PhotonServer
 
     // A remote player in the local client's room instantiates a network object (owner = them, isMine false).
     public static GameObject Instantiate(PhotonPlayer owner, string prefabName, Vector3 position,
-        Quaternion rotation, object[] data = null)
+        Quaternion rotation)
     {
         CheckRemote(owner);
         if (!InLocalRoom(owner))
@@ -315,16 +239,11 @@ public static class PhotonServer
                 + " not received: the owner is not in the local room.");
             return null;
         }
-        return InstantiateFor(owner, prefabName, position, rotation, data);
+        return InstantiateFor(owner, prefabName, position, rotation);
     }
 
     // A serialized state from a remote player reaches the observed component of its view (a reading
-    // PhotonStream with the values); info.timestamp is PhotonNetwork.time.
-    public static bool SendSerializedState(PhotonPlayer sender, int viewID, object[] values)
-    {
-        return SendSerializedState(sender, viewID, values, PhotonNetwork.time);
-    }
-
+    // PhotonStream with the values).
     public static bool SendSerializedState(PhotonPlayer sender, int viewID, object[] values, double timestamp)
     {
         CheckRemote(sender);
@@ -347,7 +266,7 @@ public static class PhotonServer
             return false;
         }
         PhotonStream stream = new PhotonStream(false, values);
-        return Serialize(view, stream, new PhotonMessageInfo(sender, timestamp, view));
+        return Serialize(view, stream, new PhotonMessageInfo(sender, timestamp));
     }
 
     // The local client's connection drops: OnConnectionFail(cause) then OnDisconnectedFromPhoton
@@ -410,12 +329,7 @@ public static class PhotonServer
                 return;
             }
             state = ClientState.Connected;
-            AuthenticationValues auth = PhotonNetwork.AuthValues;
-            if (auth != null && !string.IsNullOrEmpty(auth.UserId))
-            {
-                localPlayer.userIdField = auth.UserId;
-            }
-            else if (localPlayer.userIdField == null)
+            if (localPlayer.userIdField == null)
             {
                 localPlayer.userIdField = Guid.NewGuid().ToString();
             }
@@ -496,26 +410,6 @@ public static class PhotonServer
         Callback("OnConnectedToMaster");
     }
 
-    internal static bool JoinLobby()
-    {
-        if (offline || state != ClientState.Connected || currentRoom != null || inLobby)
-        {
-            return false;
-        }
-        int gen = generation;
-        Enqueue(() =>
-        {
-            if (gen != generation || currentRoom != null)
-            {
-                return;
-            }
-            inLobby = true;
-            Engine.SendToAll("OnJoinedLobby");
-            Engine.SendToAll("OnReceivedRoomListUpdate");
-        });
-        return true;
-    }
-
     internal static bool LeaveLobby()
     {
         if (!inLobby || state != ClientState.Connected)
@@ -583,11 +477,6 @@ public static class PhotonServer
                 + "Wait for callback: OnJoinedLobby or OnConnectedToMaster.");
             return false;
         }
-        if (request == RoomRequest.Join && string.IsNullOrEmpty(roomName))
-        {
-            Debug.LogError("JoinRoom failed. A roomname is required.");
-            return false;
-        }
         Hashtable expected = expectedProperties == null ? null : (Hashtable)expectedProperties.Clone();
         operationPending = true;
         int gen = generation;
@@ -633,11 +522,7 @@ public static class PhotonServer
         }
 
         object[] failure = null;
-        if (room == null)
-        {
-            failure = new object[] { GameDoesNotExist, "Game does not exist" };
-        }
-        else if (!room.open)
+        if (!room.open)
         {
             failure = new object[] { GameClosed, "Game closed" };
         }
@@ -859,7 +744,7 @@ public static class PhotonServer
     // ==== Network objects, RPCs and serialization ====
 
     internal static GameObject InstantiateFor(PhotonPlayer owner, string prefabName, Vector3 position,
-        Quaternion rotation, object[] data)
+        Quaternion rotation)
     {
         GameObject prefab = Resources.Load(prefabName, typeof(GameObject)) as GameObject;
         if (prefab == null)
@@ -885,7 +770,6 @@ public static class PhotonServer
         // The prefab's views carry the network values while it is copied, so the copy's Awake sees them.
         int[] oldIds = new int[prefabViews.Length];
         int[] oldOwners = new int[prefabViews.Length];
-        object[][] oldData = new object[prefabViews.Length][];
         GameObject go;
         try
         {
@@ -893,10 +777,8 @@ public static class PhotonServer
             {
                 oldIds[i] = prefabViews[i].viewID;
                 oldOwners[i] = prefabViews[i].ownerId;
-                oldData[i] = prefabViews[i].instantiationData;
                 prefabViews[i].viewID = ids[i];
                 prefabViews[i].ownerId = owner.ID;
-                prefabViews[i].instantiationData = data;
             }
             go = (GameObject)UnityEngine.Object.Instantiate(prefab, position, rotation);
         }
@@ -906,7 +788,6 @@ public static class PhotonServer
             {
                 prefabViews[i].viewID = oldIds[i];
                 prefabViews[i].ownerId = oldOwners[i];
-                prefabViews[i].instantiationData = oldData[i];
             }
         }
         PhotonView[] views = go.GetComponentsInChildren<PhotonView>(true);
@@ -914,7 +795,6 @@ public static class PhotonServer
         {
             views[i].viewID = ids[i];
             views[i].ownerId = owner.ID;
-            views[i].instantiationData = data;
         }
 
         Instantiated record = new Instantiated();
@@ -924,10 +804,10 @@ public static class PhotonServer
         double now = PhotonNetwork.time;
         if (owner.isLocal && !offline)
         {
-            sentInstantiations.Add(new SentInstantiation(prefabName, ids, position, rotation, data, now, go));
+            sentInstantiations.Add(new SentInstantiation(position));
         }
 
-        PhotonMessageInfo info = new PhotonMessageInfo(owner, now, views.Length > 0 ? views[0] : null);
+        PhotonMessageInfo info = new PhotonMessageInfo(owner, now);
         foreach (UnityEngine.MonoBehaviour behaviour in go.GetComponents<UnityEngine.MonoBehaviour>())
         {
             Engine.CallMethod(behaviour, "OnPhotonInstantiate", new object[] { info });
@@ -935,8 +815,7 @@ public static class PhotonServer
         return go;
     }
 
-    internal static void SendLocalRpc(PhotonView view, string methodName, PhotonTargets target,
-        PhotonPlayer targetPlayer, object[] parameters)
+    internal static void SendLocalRpc(PhotonView view, string methodName, object[] parameters)
     {
         if (currentRoom == null)
         {
@@ -953,40 +832,7 @@ public static class PhotonServer
             parameters = new object[0];
         }
         double now = PhotonNetwork.time;
-        bool runHere;
-        bool sendOut;
-        if (targetPlayer != null)
-        {
-            runHere = targetPlayer.isLocal;
-            sendOut = !runHere;
-        }
-        else
-        {
-            switch (target)
-            {
-                case PhotonTargets.Others:
-                case PhotonTargets.OthersBuffered:
-                    runHere = false;
-                    sendOut = true;
-                    break;
-                case PhotonTargets.MasterClient:
-                    runHere = PhotonNetwork.isMasterClient;
-                    sendOut = !runHere;
-                    break;
-                default:
-                    runHere = true;
-                    sendOut = true;
-                    break;
-            }
-        }
-        if (sendOut && !offline)
-        {
-            sentRpcs.Add(new SentRpc(view.viewID, methodName, target, targetPlayer, (object[])parameters.Clone(), now));
-        }
-        if (runHere)
-        {
-            ExecuteRpc(view, methodName, parameters, localPlayer, now);
-        }
+        ExecuteRpc(view, methodName, parameters, localPlayer, now);
     }
 
     // Calls the [RPC] method of that name on each MonoBehaviour of the view's GameObject, with the
@@ -995,7 +841,7 @@ public static class PhotonServer
         double timestamp)
     {
         bool found = false;
-        PhotonMessageInfo info = new PhotonMessageInfo(sender, timestamp, view);
+        PhotonMessageInfo info = new PhotonMessageInfo(sender, timestamp);
         foreach (UnityEngine.MonoBehaviour behaviour in view.GetComponents<UnityEngine.MonoBehaviour>())
         {
             if (behaviour == null)
@@ -1109,10 +955,10 @@ public static class PhotonServer
             }
             double now = PhotonNetwork.time;
             PhotonStream stream = new PhotonStream(true, null);
-            Serialize(view, stream, new PhotonMessageInfo(localPlayer, now, view));
+            Serialize(view, stream, new PhotonMessageInfo(localPlayer, now));
             if (stream.Count > 0)
             {
-                sentStates.Add(new SentState(view.viewID, stream.ToArray(), now));
+                sentStates.Add(new SentState(stream.ToArray()));
             }
         }
     }
@@ -1124,21 +970,6 @@ public static class PhotonServer
         {
             Debug.LogError("PhotonView " + view.viewID + " observes nothing: the state is dropped.");
             return false;
-        }
-        Transform observedTransform = observed as Transform;
-        if (observedTransform != null)
-        {
-            if (stream.isWriting)
-            {
-                stream.SendNext(observedTransform.localPosition);
-                stream.SendNext(observedTransform.localRotation);
-            }
-            else
-            {
-                observedTransform.localPosition = (Vector3)stream.ReceiveNext();
-                observedTransform.localRotation = (Quaternion)stream.ReceiveNext();
-            }
-            return true;
         }
         MethodInfo method = null;
         for (Type t = observed.GetType(); t != null && method == null; t = t.BaseType)

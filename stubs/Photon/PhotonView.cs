@@ -28,10 +28,8 @@ public class PhotonView : Photon.MonoBehaviour
     // Actor ID of the owner; 0 for a scene view (owned by the master client).
     public int ownerId;
 
-    // The component whose OnPhotonSerializeView is called (a Transform sends its local position and rotation).
+    // The component whose OnPhotonSerializeView is called.
     public Component observed;
-
-    public object[] instantiationData;
 
     public int viewID
     {
@@ -63,17 +61,7 @@ public class PhotonView : Photon.MonoBehaviour
 
     public void RPC(string methodName, PhotonTargets target, params object[] parameters)
     {
-        PhotonServer.SendLocalRpc(this, methodName, target, null, parameters);
-    }
-
-    public void RPC(string methodName, PhotonPlayer targetPlayer, params object[] parameters)
-    {
-        PhotonServer.SendLocalRpc(this, methodName, PhotonTargets.Others, targetPlayer, parameters);
-    }
-
-    public static PhotonView Find(int viewID)
-    {
-        return PhotonServer.FindView(viewID);
+        PhotonServer.SendLocalRpc(this, methodName, parameters);
     }
 
     public static PhotonView Get(Component component)
@@ -81,16 +69,6 @@ public class PhotonView : Photon.MonoBehaviour
         return component == null ? null : component.GetComponent<PhotonView>();
     }
 
-    public static PhotonView Get(GameObject gameObj)
-    {
-        return gameObj == null ? null : gameObj.GetComponent<PhotonView>();
-    }
-
-    public override string ToString()
-    {
-        return string.Format("View ({0}){1} on {2}{3}", ownerId, viewID, this ? gameObject.name : "(destroyed)",
-            isSceneView ? " (scene)" : "");
-    }
 }
 
 // The values one view writes (local owner) or reads (a remote owner's state) in OnPhotonSerializeView.
@@ -109,11 +87,6 @@ public class PhotonStream
     public bool isWriting
     {
         get { return write; }
-    }
-
-    public bool isReading
-    {
-        get { return !write; }
     }
 
     public int Count
@@ -136,15 +109,6 @@ public class PhotonStream
         return data[currentItem++];
     }
 
-    public object PeekNext()
-    {
-        if (write || currentItem >= data.Count)
-        {
-            return null;
-        }
-        return data[currentItem];
-    }
-
     public void SendNext(object obj)
     {
         if (!write)
@@ -164,23 +128,16 @@ public class PhotonStream
 public class PhotonMessageInfo
 {
     public readonly PhotonPlayer sender;
-    public readonly PhotonView photonView;
     private readonly double timeField;
 
-    public PhotonMessageInfo(PhotonPlayer player, double timestamp, PhotonView view)
+    public PhotonMessageInfo(PhotonPlayer player, double timestamp)
     {
         sender = player;
         timeField = timestamp;
-        photonView = view;
     }
 
     public double timestamp
     {
         get { return timeField; }
-    }
-
-    public override string ToString()
-    {
-        return string.Format("[PhotonMessageInfo: Sender='{0}' Senttime={1}]", sender, timestamp);
     }
 }

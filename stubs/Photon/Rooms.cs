@@ -84,48 +84,11 @@ public class Room : RoomInfo
         if (options != null)
         {
             maxPlayersField = options.maxPlayers;
-            openField = options.isOpen;
-            visibleField = options.isVisible;
             if (options.customRoomPropertiesForLobby != null)
             {
                 lobbyKeys = (string[])options.customRoomPropertiesForLobby.Clone();
             }
             PhotonServer.MergeProperties(customPropertiesField, options.customRoomProperties);
-        }
-    }
-
-    public new int playerCount
-    {
-        get { return players.Count; }
-    }
-
-    public new bool open
-    {
-        get { return openField; }
-        set
-        {
-            openField = value;
-            PhotonServer.RoomListChanged();
-        }
-    }
-
-    public new bool visible
-    {
-        get { return visibleField; }
-        set
-        {
-            visibleField = value;
-            PhotonServer.RoomListChanged();
-        }
-    }
-
-    public new int maxPlayers
-    {
-        get { return maxPlayersField; }
-        set
-        {
-            maxPlayersField = value < 0 ? 0 : (value > 255 ? 255 : value);
-            PhotonServer.RoomListChanged();
         }
     }
 
@@ -168,38 +131,14 @@ public class Room : RoomInfo
 
 public class RoomOptions
 {
-    public bool isVisible = true;
-    public bool isOpen = true;
     public byte maxPlayers;
-    public bool cleanupCacheOnLeave = true;
     public Hashtable customRoomProperties;
     public string[] customRoomPropertiesForLobby = new string[0];
-}
-
-public enum LobbyType
-{
-    Default,
-    SqlLobby
 }
 
 public class TypedLobby
 {
     public static readonly TypedLobby Default = new TypedLobby();
-
-    public string Name;
-    public LobbyType Type;
-
-    public TypedLobby()
-    {
-        Name = "";
-        Type = LobbyType.Default;
-    }
-
-    public TypedLobby(string name, LobbyType type)
-    {
-        Name = name;
-        Type = type;
-    }
 }
 
 public class FriendInfo
@@ -211,24 +150,5 @@ public class FriendInfo
     public bool IsInRoom
     {
         get { return IsOnline && !string.IsNullOrEmpty(Room); }
-    }
-
-    public override string ToString()
-    {
-        return string.Format("{0}\t is: {1}", Name, !IsOnline ? "offline" : (IsInRoom ? "playing" : "on master"));
-    }
-}
-
-public class AuthenticationValues
-{
-    public string UserId { get; set; }
-
-    public AuthenticationValues()
-    {
-    }
-
-    public AuthenticationValues(string userId)
-    {
-        UserId = userId;
     }
 }
