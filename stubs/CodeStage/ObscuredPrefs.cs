@@ -24,25 +24,5 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         {
             PlayerPrefs.SetFloat(key, value);
         }
-
-        public static string GetString(string key, string defaultValue = "")
-        {
-            return PlayerPrefs.GetString(key, defaultValue);
-        }
-
-        public static void SetString(string key, string value)
-        {
-            PlayerPrefs.SetString(key, value);
-        }
-
-        public static bool HasKey(string key)
-        {
-            return PlayerPrefs.HasKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            PlayerPrefs.DeleteKey(key);
-        }
     }
 }

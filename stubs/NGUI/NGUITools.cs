@@ -12,16 +12,6 @@ public static class NGUITools
         }
     }
 
-    public static bool GetActive(GameObject go)
-    {
-        return go != null && go.activeInHierarchy;
-    }
-
-    public static bool GetActive(Behaviour mb)
-    {
-        return mb != null && mb.enabled && mb.gameObject.activeInHierarchy;
-    }
-
     // A new empty child, on the parent's layer, at the parent's origin.
     public static GameObject AddChild(GameObject parent)
     {
@@ -86,19 +76,6 @@ public static class Localization
         }
         string value;
         return table.TryGetValue(key, out value) ? value : key;
-    }
-
-    public static bool Exists(string key)
-    {
-        if (key == null)
-        {
-            return false;
-        }
-        if (table == null)
-        {
-            table = Load();
-        }
-        return table.ContainsKey(key);
     }
 
     private static Dictionary<string, string> Load()

@@ -9,18 +9,6 @@ public abstract class UITweener : MonoBehaviour
     private float factor;
     private bool forward = true;
 
-    // 0 at the start (from), 1 at the end (to).
-    public float tweenFactor
-    {
-        get { return factor; }
-        set { factor = Mathf.Clamp01(value); }
-    }
-
-    public bool isForward
-    {
-        get { return forward; }
-    }
-
     public void PlayForward()
     {
         Play(true);
@@ -36,12 +24,6 @@ public abstract class UITweener : MonoBehaviour
     {
         this.forward = forward;
         enabled = true;
-    }
-
-    public void ResetToBeginning()
-    {
-        factor = forward ? 0f : 1f;
-        Sample(factor, false);
     }
 
     public void Sample(float factor, bool isFinished)

@@ -15,8 +15,6 @@ public class UIWidget : UIRect
     protected int mWidth = 100;
     [SerializeField]
     protected int mHeight = 100;
-    [SerializeField]
-    protected int mDepth;
 
     public Color color
     {
@@ -42,12 +40,6 @@ public class UIWidget : UIRect
         set { mHeight = value; }
     }
 
-    public int depth
-    {
-        get { return mDepth; }
-        set { mDepth = value; }
-    }
-
     // Size in the widget's own (local) units.
     public Vector2 localSize
     {
@@ -60,7 +52,7 @@ public class UIWidget : UIRect
         get { return transform.position; }
     }
 
-    // Snaps the local position to whole pixels; sprites and textures also take their native size.
+    // Snaps the local position to whole pixels; sprites also take their native size.
     public virtual void MakePixelPerfect()
     {
         Vector3 position = transform.localPosition;
@@ -77,8 +69,6 @@ public abstract class UIBasicSprite : UIWidget
 public class UISpriteData
 {
     public string name = "Sprite";
-    public int x;
-    public int y;
     public int width;
     public int height;
 
@@ -121,19 +111,6 @@ public class UIAtlas : MonoBehaviour
         }
         return null;
     }
-
-    public List<string> GetListOfSprites()
-    {
-        List<string> names = new List<string>();
-        foreach (UISpriteData sprite in mSprites)
-        {
-            if (sprite != null)
-            {
-                names.Add(sprite.name);
-            }
-        }
-        return names;
-    }
 }
 
 public class UISprite : UIBasicSprite
@@ -175,25 +152,6 @@ public class UISprite : UIBasicSprite
 
 public class UITexture : UIBasicSprite
 {
-    [SerializeField]
-    private Texture mTexture;
-
-    public Texture mainTexture
-    {
-        get { return mTexture; }
-        set { mTexture = value; }
-    }
-
-    // Takes the texture's size (unchanged without a texture).
-    public override void MakePixelPerfect()
-    {
-        base.MakePixelPerfect();
-        if (mTexture != null)
-        {
-            width = mTexture.width;
-            height = mTexture.height;
-        }
-    }
 }
 
 public class UILabel : UIWidget
@@ -212,18 +170,10 @@ public class UIPanel : UIRect
 {
     [SerializeField]
     private float mAlpha = 1f;
-    [SerializeField]
-    private int mDepth;
 
     public override float alpha
     {
         get { return mAlpha; }
         set { mAlpha = Mathf.Clamp01(value); }
-    }
-
-    public int depth
-    {
-        get { return mDepth; }
-        set { mDepth = value; }
     }
 }

@@ -2,67 +2,24 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.InteropServices;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
-        IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13
-    }
-
     public static class Application
     {
         private static string loadedLevel = "";
-
-        public static string loadedLevelName
-        {
-            get { return loadedLevel; }
-        }
-
-        public static bool isEditor
-        {
-            get { return false; }
-        }
-
-        public static bool isPlaying
-        {
-            get { return true; }
-        }
-
-        public static RuntimePlatform platform
-        {
-            get
-            {
-                if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
-                {
-                    return RuntimePlatform.WindowsPlayer;
-                }
-                if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX))
-                {
-                    return RuntimePlatform.OSXPlayer;
-                }
-                return RuntimePlatform.LinuxPlayer;
-            }
-        }
 
         internal static void ResetLevel()
         {
             loadedLevel = "";
         }
 
-        // Destroys the scene objects not kept by DontDestroyOnLoad, then loads the scene.
+        // Destroys the scene objects, then loads the scene.
         public static void LoadLevel(string name)
         {
             foreach (GameObject go in Engine.gameObjects.ToArray())
             {
-                if (!go.destroyed && go.transform.parent == null && go.InScene && !go.dontDestroyOnLoad)
+                if (!go.destroyed && go.transform.parent == null && go.InScene)
                 {
                     Engine.DestroyNow(go);
                 }
@@ -70,12 +27,6 @@ namespace UnityEngine
             loadedLevel = name;
             Time.levelLoadTime = Time.time;
             LoadLevelAdditive(name);
-        }
-
-        public static AsyncOperation LoadLevelAsync(string name)
-        {
-            LoadLevel(name);
-            return new AsyncOperation(Time.frameCount + 1);
         }
 
         // Creates the scene's root GameObject (named after the scene) and runs the host's builder under it.
@@ -93,10 +44,6 @@ namespace UnityEngine
         {
             LoadLevelAdditive(name);
             return new AsyncOperation(Time.frameCount + 1);
-        }
-
-        public static void Quit()
-        {
         }
     }
 
@@ -116,11 +63,6 @@ namespace UnityEngine
         public string text
         {
             get { return content; }
-        }
-
-        public byte[] bytes
-        {
-            get { return System.Text.Encoding.UTF8.GetBytes(content); }
         }
 
         public override string ToString()
@@ -152,11 +94,6 @@ namespace UnityEngine
         {
             Object asset = Load(path);
             return asset != null && systemTypeInstance.IsInstanceOfType(asset) ? asset : null;
-        }
-
-        public static T Load<T>(string path) where T : Object
-        {
-            return Load(path, typeof(T)) as T;
         }
 
         public static AsyncOperation UnloadUnusedAssets()
@@ -208,18 +145,9 @@ namespace UnityEngine
             return values.ContainsKey(key);
         }
 
-        public static void DeleteKey(string key)
-        {
-            values.Remove(key);
-        }
-
         public static void DeleteAll()
         {
             values.Clear();
-        }
-
-        public static void Save()
-        {
         }
     }
 
@@ -247,47 +175,6 @@ namespace UnityEngine
         }
     }
 
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class RequireComponent : Attribute
-    {
-        public Type m_Type0;
-        public Type m_Type1;
-        public Type m_Type2;
-
-        public RequireComponent(Type requiredComponent)
-        {
-            m_Type0 = requiredComponent;
-        }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2)
-        {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
-        }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-        {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
-            m_Type2 = requiredComponent3;
-        }
-    }
-
-    public sealed class AddComponentMenu : Attribute
-    {
-        public AddComponentMenu(string menuName)
-        {
-            componentMenu = menuName;
-        }
-
-        public string componentMenu { get; private set; }
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ExecuteInEditMode : Attribute
-    {
-    }
-
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
     public abstract class PropertyAttribute : Attribute
     {
@@ -300,43 +187,6 @@ namespace UnityEngine
         public TooltipAttribute(string tooltip)
         {
             this.tooltip = tooltip;
-        }
-    }
-
-    public sealed class RangeAttribute : PropertyAttribute
-    {
-        public readonly float min;
-        public readonly float max;
-
-        public RangeAttribute(float min, float max)
-        {
-            this.min = min;
-            this.max = max;
-        }
-    }
-
-    public class HeaderAttribute : PropertyAttribute
-    {
-        public readonly string header;
-
-        public HeaderAttribute(string header)
-        {
-            this.header = header;
-        }
-    }
-
-    public class SpaceAttribute : PropertyAttribute
-    {
-        public readonly float height;
-
-        public SpaceAttribute()
-        {
-            height = 8f;
-        }
-
-        public SpaceAttribute(float height)
-        {
-            this.height = height;
         }
     }
 }

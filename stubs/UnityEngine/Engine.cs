@@ -14,11 +14,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; internal set; }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
-
-        // Follows the engine clock (unscaled), so runs are reproducible.
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
 
         internal static float levelLoadTime;
 
@@ -176,11 +171,6 @@ namespace UnityEngine
             go.isAsset = true;
             prefabs[name] = go;
             return go;
-        }
-
-        public static void RegisterPrefab(string name, Object asset)
-        {
-            prefabs[name] = asset;
         }
 
         public static void RegisterScene(string name, Action<GameObject> build)
@@ -784,18 +774,6 @@ namespace UnityEngine
                 }
             }
             invokes.RemoveAll(e => e.cancelled);
-        }
-
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            foreach (InvokeEntry e in invokes)
-            {
-                if (!e.cancelled && e.target == (object)target && (method == null || e.method == method))
-                {
-                    return true;
-                }
-            }
-            return false;
         }
 
         private static void RunInvokes()

@@ -6,8 +6,7 @@ namespace UnityEngine
 {
     public enum SendMessageOptions
     {
-        RequireReceiver = 0,
-        DontRequireReceiver = 1
+        RequireReceiver = 0
     }
 
     public class Object
@@ -37,11 +36,6 @@ namespace UnityEngine
         internal virtual void SetName(string value)
         {
             objectName = value;
-        }
-
-        public int GetInstanceID()
-        {
-            return instanceId;
         }
 
         public override string ToString()
@@ -99,11 +93,6 @@ namespace UnityEngine
             return copy;
         }
 
-        public static Object Instantiate(Object original)
-        {
-            return Engine.Clone(original, false, Vector3.zero, Quaternion.identity);
-        }
-
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
             return Engine.Clone(original, true, position, rotation);
@@ -137,20 +126,6 @@ namespace UnityEngine
             Engine.DestroyNow(obj);
         }
 
-        public static void DontDestroyOnLoad(Object target)
-        {
-            GameObject go = target as GameObject;
-            Component c = target as Component;
-            if (c != null)
-            {
-                go = c.gameObject;
-            }
-            if (go != null)
-            {
-                go.transform.root.gameObject.dontDestroyOnLoad = true;
-            }
-        }
-
         public static T FindObjectOfType<T>() where T : Object
         {
             return (T)FindObjectOfType(typeof(T));
@@ -174,11 +149,6 @@ namespace UnityEngine
             }
             return result.ToArray();
         }
-
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            return new List<Object>(Engine.FindLive(type)).ToArray();
-        }
     }
 
     public sealed class GameObject : Object
@@ -187,7 +157,6 @@ namespace UnityEngine
         private readonly Transform transformComponent;
         private bool active = true;
         internal bool isAsset;
-        internal bool dontDestroyOnLoad;
 
         public string tag { get; set; } = "Untagged";
 
@@ -204,22 +173,9 @@ namespace UnityEngine
             Engine.gameObjects.Add(this);
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components)
-            {
-                AddComponent(t);
-            }
-        }
-
         public Transform transform
         {
             get { return transformComponent; }
-        }
-
-        public GameObject gameObject
-        {
-            get { return this; }
         }
 
         public int layer { get; set; }
@@ -256,11 +212,6 @@ namespace UnityEngine
         internal bool IsLive
         {
             get { return InScene && activeInHierarchy; }
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return this.tag == tag;
         }
 
         public void SetActive(bool value)
@@ -306,16 +257,6 @@ namespace UnityEngine
             {
                 return transformComponent;
             }
-            foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-            {
-                foreach (Type required in new Type[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                {
-                    if (required != null && GetComponent(required) == null)
-                    {
-                        AddComponent(required);
-                    }
-                }
-            }
             Component c = Engine.CreateComponent(componentType, this);
             components.Add(c);
             c.UpdateState();
@@ -339,18 +280,6 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in components)
-            {
-                if (!c.destroyed && c.GetType().Name == type)
-                {
-                    return c;
-                }
-            }
-            return null;
-        }
-
         public T[] GetComponents<T>()
         {
             List<T> result = new List<T>();
@@ -362,33 +291,6 @@ namespace UnityEngine
                 }
             }
             return result.ToArray();
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            List<Component> result = new List<Component>();
-            foreach (Component c in components)
-            {
-                if (!c.destroyed && type.IsInstanceOfType(c))
-                {
-                    result.Add(c);
-                }
-            }
-            return result.ToArray();
-        }
-
-        public T GetComponentInChildren<T>()
-        {
-            List<Component> found = new List<Component>();
-            CollectInChildren(typeof(T), false, found, true);
-            return found.Count > 0 ? (T)(object)found[0] : default(T);
-        }
-
-        public Component GetComponentInChildren(Type type)
-        {
-            List<Component> found = new List<Component>();
-            CollectInChildren(type, false, found, true);
-            return found.Count > 0 ? found[0] : null;
         }
 
         public T[] GetComponentsInChildren<T>()
@@ -406,13 +308,6 @@ namespace UnityEngine
                 result[i] = (T)(object)found[i];
             }
             return result;
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            List<Component> found = new List<Component>();
-            CollectInChildren(type, includeInactive, found, false);
-            return found.ToArray();
         }
 
         private void CollectInChildren(Type type, bool includeInactive, List<Component> found, bool firstOnly)
@@ -465,19 +360,9 @@ namespace UnityEngine
             return null;
         }
 
-        public void SendMessage(string methodName)
-        {
-            SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
         public void SendMessage(string methodName, object value)
         {
             SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            SendMessage(methodName, null, options);
         }
 
         public void SendMessage(string methodName, object value, SendMessageOptions options)
@@ -501,32 +386,6 @@ namespace UnityEngine
             }
         }
 
-        public void SendMessageUpwards(string methodName, object value = null,
-            SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            Transform t = transformComponent;
-            while (t != null)
-            {
-                t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-                t = t.parent;
-            }
-        }
-
-        public void BroadcastMessage(string methodName, object value = null,
-            SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-            foreach (Transform child in transformComponent.children.ToArray())
-            {
-                child.gameObject.BroadcastMessage(methodName, value, options);
-            }
-        }
-
-        public Rigidbody rigidbody
-        {
-            get { return GetComponent<Rigidbody>(); }
-        }
-
         public Renderer renderer
         {
             get { return GetComponent<Renderer>(); }
@@ -535,16 +394,6 @@ namespace UnityEngine
         public Camera camera
         {
             get { return GetComponent<Camera>(); }
-        }
-
-        public Light light
-        {
-            get { return GetComponent<Light>(); }
-        }
-
-        public Collider collider
-        {
-            get { return GetComponent<Collider>(); }
         }
 
         public static GameObject Find(string name)
@@ -578,30 +427,6 @@ namespace UnityEngine
                 }
             }
             return null;
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            GameObject[] all = FindGameObjectsWithTag(tag);
-            return all.Length > 0 ? all[0] : null;
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            return FindWithTag(tag);
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> result = new List<GameObject>();
-            foreach (GameObject go in Engine.gameObjects)
-            {
-                if (go.IsLive && go.tag == tag)
-                {
-                    result.Add(go);
-                }
-            }
-            return result.ToArray();
         }
     }
 
@@ -693,34 +518,9 @@ namespace UnityEngine
             return owner.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return owner.GetComponent(type);
-        }
-
-        public Component GetComponent(string type)
-        {
-            return owner.GetComponent(type);
-        }
-
         public T[] GetComponents<T>()
         {
             return owner.GetComponents<T>();
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            return owner.GetComponents(type);
-        }
-
-        public T GetComponentInChildren<T>()
-        {
-            return owner.GetComponentInChildren<T>();
-        }
-
-        public Component GetComponentInChildren(Type type)
-        {
-            return owner.GetComponentInChildren(type);
         }
 
         public T[] GetComponentsInChildren<T>()
@@ -728,29 +528,9 @@ namespace UnityEngine
             return owner.GetComponentsInChildren<T>();
         }
 
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
-        {
-            return owner.GetComponentsInChildren<T>(includeInactive);
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            return owner.GetComponentsInChildren(type, includeInactive);
-        }
-
         public T GetComponentInParent<T>()
         {
             return owner.GetComponentInParent<T>();
-        }
-
-        public Component GetComponentInParent(Type type)
-        {
-            return owner.GetComponentInParent(type);
-        }
-
-        public void SendMessage(string methodName)
-        {
-            owner.SendMessage(methodName);
         }
 
         public void SendMessage(string methodName, object value)
@@ -758,46 +538,9 @@ namespace UnityEngine
             owner.SendMessage(methodName, value);
         }
 
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            owner.SendMessage(methodName, value, options);
-        }
-
-        public void SendMessageUpwards(string methodName, object value = null,
-            SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            owner.SendMessageUpwards(methodName, value, options);
-        }
-
-        public void BroadcastMessage(string methodName, object value = null,
-            SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            owner.BroadcastMessage(methodName, value, options);
-        }
-
         public Rigidbody rigidbody
         {
             get { return GetComponent<Rigidbody>(); }
-        }
-
-        public Renderer renderer
-        {
-            get { return GetComponent<Renderer>(); }
-        }
-
-        public Camera camera
-        {
-            get { return GetComponent<Camera>(); }
-        }
-
-        public Light light
-        {
-            get { return GetComponent<Light>(); }
-        }
-
-        public Collider collider
-        {
-            get { return GetComponent<Collider>(); }
         }
     }
 
@@ -828,11 +571,6 @@ namespace UnityEngine
         internal void CopyEnabledFrom(Behaviour other)
         {
             enabledFlag = other.enabledFlag;
-        }
-
-        public bool isActiveAndEnabled
-        {
-            get { return enabledState; }
         }
     }
 }

@@ -13,18 +13,7 @@ namespace UnityEngine
         FreezePositionZ = 8,
         FreezeRotationX = 16,
         FreezeRotationY = 32,
-        FreezeRotationZ = 64,
-        FreezePosition = 14,
-        FreezeRotation = 112,
-        FreezeAll = 126
-    }
-
-    public enum ForceMode
-    {
-        Force = 0,
-        Impulse = 1,
-        VelocityChange = 2,
-        Acceleration = 5
+        FreezeRotationZ = 64
     }
 
     public class Rigidbody : Component
@@ -34,61 +23,7 @@ namespace UnityEngine
         public bool isKinematic { get; set; }
         public bool useGravity { get; set; } = true;
         public RigidbodyConstraints constraints { get; set; }
-        public float mass { get; set; } = 1f;
         public float drag { get; set; }
-        public float angularDrag { get; set; } = 0.05f;
-
-        public Vector3 position
-        {
-            get { return transform.position; }
-            set { transform.position = value; }
-        }
-
-        public Quaternion rotation
-        {
-            get { return transform.rotation; }
-            set { transform.rotation = value; }
-        }
-
-        public void MovePosition(Vector3 position)
-        {
-            transform.position = position;
-        }
-
-        public void MoveRotation(Quaternion rotation)
-        {
-            transform.rotation = rotation;
-        }
-
-        public void AddForce(Vector3 force)
-        {
-            AddForce(force, ForceMode.Force);
-        }
-
-        public void AddForce(Vector3 force, ForceMode mode)
-        {
-            velocity += Change(force, mode);
-        }
-
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
-        {
-            angularVelocity += Change(torque, mode);
-        }
-
-        private Vector3 Change(Vector3 force, ForceMode mode)
-        {
-            switch (mode)
-            {
-                case ForceMode.Impulse:
-                    return force / mass;
-                case ForceMode.VelocityChange:
-                    return force;
-                case ForceMode.Acceleration:
-                    return force * Time.fixedDeltaTime;
-                default:
-                    return force / mass * Time.fixedDeltaTime;
-            }
-        }
 
         // One step: move by velocity (frozen axes kept), turn by angular velocity, slow down by drag.
         internal void Simulate(float dt)
@@ -130,10 +65,6 @@ namespace UnityEngine
             centerValue = center;
             extentsValue = size * 0.5f;
         }
-
-        public Vector3 center { get { return centerValue; } set { centerValue = value; } }
-        public Vector3 size { get { return extentsValue * 2f; } set { extentsValue = value * 0.5f; } }
-        public Vector3 extents { get { return extentsValue; } set { extentsValue = value; } }
         public Vector3 min { get { return centerValue - extentsValue; } }
         public Vector3 max { get { return centerValue + extentsValue; } }
 
@@ -142,19 +73,6 @@ namespace UnityEngine
             Vector3 lo = min, hi = max;
             return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y &&
                    point.z >= lo.z && point.z <= hi.z;
-        }
-
-        public bool IntersectRay(Ray ray)
-        {
-            float distance;
-            Vector3 normal;
-            return IntersectRay(ray.origin, ray.direction, out distance, out normal);
-        }
-
-        public bool IntersectRay(Ray ray, out float distance)
-        {
-            Vector3 normal;
-            return IntersectRay(ray.origin, ray.direction, out distance, out normal);
         }
 
         // Slab test; distance is where the ray enters the box (0 when it starts inside).
@@ -213,29 +131,10 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
 
         public virtual Bounds bounds
         {
             get { return new Bounds(transform.position, Vector3.zero); }
-        }
-
-        public Rigidbody attachedRigidbody
-        {
-            get { return GetComponentInParent<Rigidbody>(); }
-        }
-
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
-        {
-            hitInfo = new RaycastHit();
-            float d;
-            Vector3 normal;
-            if (!enabled || !bounds.IntersectRay(ray.origin, ray.direction, out d, out normal) || d > distance)
-            {
-                return false;
-            }
-            hitInfo = new RaycastHit(ray.origin + ray.direction * d, normal, d, this);
-            return true;
         }
     }
 
@@ -260,10 +159,6 @@ namespace UnityEngine
     {
         // Set by the host: whether the wheel touches the ground.
         public bool isGrounded { get; set; }
-        public float radius { get; set; } = 0.5f;
-        public float motorTorque { get; set; }
-        public float brakeTorque { get; set; }
-        public float steerAngle { get; set; }
     }
 
     public struct Ray
@@ -279,11 +174,6 @@ namespace UnityEngine
 
         public Vector3 origin { get { return originValue; } set { originValue = value; } }
         public Vector3 direction { get { return directionValue; } set { directionValue = value.normalized; } }
-
-        public Vector3 GetPoint(float distance)
-        {
-            return originValue + directionValue * distance;
-        }
 
         public override string ToString()
         {
@@ -307,8 +197,6 @@ namespace UnityEngine
         public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get { return colliderValue; } }
-        public Transform transform { get { return colliderValue == null ? null : colliderValue.transform; } }
-        public Rigidbody rigidbody { get { return colliderValue == null ? null : colliderValue.attachedRigidbody; } }
     }
 
     public struct LayerMask
@@ -329,12 +217,6 @@ namespace UnityEngine
             {
                 names[i] = i < builtIn.Length ? builtIn[i] : null;
             }
-        }
-
-        public int value
-        {
-            get { return mask; }
-            set { mask = value; }
         }
 
         public static implicit operator int(LayerMask m)
@@ -402,11 +284,8 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 4;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = -1;
 
         private static readonly bool[,] ignored = new bool[32, 32];
-
-        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
         internal static void ResetIgnored()
         {
@@ -474,63 +353,6 @@ namespace UnityEngine
             return found;
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction)
-        {
-            RaycastHit hit;
-            return Cast(origin, direction, Mathf.Infinity, DefaultRaycastLayers, out hit);
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float distance)
-        {
-            RaycastHit hit;
-            return Cast(origin, direction, distance, DefaultRaycastLayers, out hit);
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask)
-        {
-            RaycastHit hit;
-            return Cast(origin, direction, distance, layerMask, out hit);
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo)
-        {
-            return Cast(origin, direction, Mathf.Infinity, DefaultRaycastLayers, out hitInfo);
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance)
-        {
-            return Cast(origin, direction, distance, DefaultRaycastLayers, out hitInfo);
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance,
-            int layerMask)
-        {
-            return Cast(origin, direction, distance, layerMask, out hitInfo);
-        }
-
-        public static bool Raycast(Ray ray)
-        {
-            RaycastHit hit;
-            return Cast(ray.origin, ray.direction, Mathf.Infinity, DefaultRaycastLayers, out hit);
-        }
-
-        public static bool Raycast(Ray ray, float distance)
-        {
-            RaycastHit hit;
-            return Cast(ray.origin, ray.direction, distance, DefaultRaycastLayers, out hit);
-        }
-
-        public static bool Raycast(Ray ray, float distance, int layerMask)
-        {
-            RaycastHit hit;
-            return Cast(ray.origin, ray.direction, distance, layerMask, out hit);
-        }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo)
-        {
-            return Cast(ray.origin, ray.direction, Mathf.Infinity, DefaultRaycastLayers, out hitInfo);
-        }
-
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
         {
             return Cast(ray.origin, ray.direction, distance, DefaultRaycastLayers, out hitInfo);
@@ -541,21 +363,10 @@ namespace UnityEngine
             return Cast(ray.origin, ray.direction, distance, layerMask, out hitInfo);
         }
 
-        public static bool Linecast(Vector3 start, Vector3 end)
-        {
-            RaycastHit hit;
-            return Linecast(start, end, out hit, DefaultRaycastLayers);
-        }
-
         public static bool Linecast(Vector3 start, Vector3 end, int layerMask)
         {
             RaycastHit hit;
             return Linecast(start, end, out hit, layerMask);
-        }
-
-        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo)
-        {
-            return Linecast(start, end, out hitInfo, DefaultRaycastLayers);
         }
 
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask)

@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         public static int width { get { return 1280; } }
         public static int height { get { return 720; } }
-        public static float dpi { get { return 96f; } }
     }
 
     public sealed class Camera : Behaviour
@@ -18,42 +17,7 @@ namespace UnityEngine
         public float orthographicSize = 5f;
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
-        public float depth;
-        public Color backgroundColor = new Color(0.192f, 0.302f, 0.475f, 0f);
         public Rect rect = new Rect(0f, 0f, 1f, 1f);
-
-        // The first enabled camera tagged "MainCamera".
-        public static Camera main
-        {
-            get
-            {
-                foreach (Camera c in Engine.LiveComponents<Camera>())
-                {
-                    if (c.enabled && c.CompareTag("MainCamera"))
-                    {
-                        return c;
-                    }
-                }
-                return null;
-            }
-        }
-
-        public static Camera[] allCameras
-        {
-            get
-            {
-                List<Camera> list = new List<Camera>();
-                foreach (Camera c in Engine.LiveComponents<Camera>())
-                {
-                    if (c.enabled)
-                    {
-                        list.Add(c);
-                    }
-                }
-                return list.ToArray();
-            }
-        }
 
         public int pixelWidth { get { return (int)(Screen.width * rect.width); } }
         public int pixelHeight { get { return (int)(Screen.height * rect.height); } }
@@ -105,11 +69,6 @@ namespace UnityEngine
             return ViewportToScreenPoint(WorldToViewportPoint(position));
         }
 
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            return ViewportToWorldPoint(ScreenToViewportPoint(position));
-        }
-
         public Ray ViewportPointToRay(Vector3 position)
         {
             if (orthographic)
@@ -129,34 +88,13 @@ namespace UnityEngine
 
     public enum LightType
     {
-        Spot = 0,
         Directional = 1,
-        Point = 2,
-        Area = 3
+        Point = 2
     }
 
     public sealed class Light : Behaviour
     {
         public LightType type = LightType.Point;
-        public Color color = Color.white;
-        public float intensity = 1f;
-        public float range = 10f;
-        public float spotAngle = 30f;
-    }
-
-    public class Texture : Object
-    {
-        public int width { get; set; }
-        public int height { get; set; }
-    }
-
-    public class Texture2D : Texture
-    {
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-        }
     }
 
     public sealed class Shader : Object
@@ -182,19 +120,13 @@ namespace UnityEngine
             }
             return id;
         }
-
-        internal static string IDToName(int id)
-        {
-            return id >= 0 && id < idNames.Count ? idNames[id] : "";
-        }
     }
 
-    // Holds its shader properties by name; HasProperty is true for those that were set.
+    // Holds its shader properties by name.
     public class Material : Object
     {
         private Dictionary<string, float> floats = new Dictionary<string, float>();
         private Dictionary<string, Color> colors = new Dictionary<string, Color>();
-        private Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 
         public Shader shader;
 
@@ -215,7 +147,6 @@ namespace UnityEngine
         {
             floats = new Dictionary<string, float>(source.floats);
             colors = new Dictionary<string, Color>(source.colors);
-            textures = new Dictionary<string, Texture>(source.textures);
         }
 
         internal override Object CloneAsset()
@@ -231,42 +162,15 @@ namespace UnityEngine
             set { SetColor("_Color", value); }
         }
 
-        public Texture mainTexture
-        {
-            get { return GetTexture("_MainTex"); }
-            set { SetTexture("_MainTex", value); }
-        }
-
-        public bool HasProperty(string propertyName)
-        {
-            return floats.ContainsKey(propertyName) || colors.ContainsKey(propertyName) ||
-                   textures.ContainsKey(propertyName);
-        }
-
-        public bool HasProperty(int nameID)
-        {
-            return HasProperty(Shader.IDToName(nameID));
-        }
-
         public float GetFloat(string propertyName)
         {
             float f;
             return floats.TryGetValue(propertyName, out f) ? f : 0f;
         }
 
-        public float GetFloat(int nameID)
-        {
-            return GetFloat(Shader.IDToName(nameID));
-        }
-
         public void SetFloat(string propertyName, float value)
         {
             floats[propertyName] = value;
-        }
-
-        public void SetFloat(int nameID, float value)
-        {
-            SetFloat(Shader.IDToName(nameID), value);
         }
 
         public Color GetColor(string propertyName)
@@ -279,35 +183,12 @@ namespace UnityEngine
         {
             colors[propertyName] = value;
         }
-
-        public Texture GetTexture(string propertyName)
-        {
-            Texture t;
-            return textures.TryGetValue(propertyName, out t) ? t : null;
-        }
-
-        public void SetTexture(string propertyName, Texture value)
-        {
-            textures[propertyName] = value;
-        }
     }
 
     public class Renderer : Component
     {
         private Material sharedMaterialValue;
         private bool instanced;
-
-        public bool enabled { get; set; } = true;
-
-        public Material sharedMaterial
-        {
-            get { return sharedMaterialValue; }
-            set
-            {
-                sharedMaterialValue = value;
-                instanced = false;
-            }
-        }
 
         // The renderer's own copy of its material, made on first use (as Unity does).
         public Material material
@@ -337,8 +218,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
-
         private static void Write(string prefix, object message)
         {
             string line = prefix + (message == null ? "Null" : message.ToString());
@@ -351,17 +230,7 @@ namespace UnityEngine
             Write("", message);
         }
 
-        public static void Log(object message, Object context)
-        {
-            Write("", message);
-        }
-
         public static void LogWarning(object message)
-        {
-            Write("Warning: ", message);
-        }
-
-        public static void LogWarning(object message, Object context)
         {
             Write("Warning: ", message);
         }
@@ -371,25 +240,12 @@ namespace UnityEngine
             Write("Error: ", message);
         }
 
-        public static void LogError(object message, Object context)
-        {
-            Write("Error: ", message);
-        }
-
         public static void LogException(Exception exception)
         {
             Write("Error: ", exception);
         }
 
-        public static void DrawRay(Vector3 start, Vector3 dir)
-        {
-        }
-
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true)
-        {
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end)
         {
         }
 
@@ -400,10 +256,7 @@ namespace UnityEngine
 
     public enum FontStyle
     {
-        Normal = 0,
-        Bold = 1,
-        Italic = 2,
-        BoldAndItalic = 3
+        Bold = 1
     }
 
     public class GUIStyleState
@@ -434,10 +287,6 @@ namespace UnityEngine
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject, new()
-        {
-            return new T();
-        }
     }
 
     public sealed class GUISkin : ScriptableObject
