@@ -1,4 +1,4 @@
-// Stand-in for PUN 1.x's RoomInfo, Room, RoomOptions, TypedLobby, FriendInfo and AuthenticationValues.
+// Stand-in for PUN 1.x's RoomInfo, Room, RoomOptions, TypedLobby and FriendInfo.
 using System.Collections.Generic;
 using ExitGames.Client.Photon;
 
