@@ -386,6 +386,11 @@ namespace UnityEngine
             }
         }
 
+        public Rigidbody rigidbody
+        {
+            get { return GetComponent<Rigidbody>(); }
+        }
+
         public Renderer renderer
         {
             get { return GetComponent<Renderer>(); }
