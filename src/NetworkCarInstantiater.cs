@@ -15,6 +15,12 @@ public class NetworkCarInstantiater : Photon.MonoBehaviour
         if (photonView.isMine)
         {
             Manager.Instance.gameLogic.currentCar = transform;
+            // Markers of cars that arrived before the own car measure from it from now on.
+            foreach (NetworkCarRadarMarker radarMarker in FindObjectsOfType<NetworkCarRadarMarker>())
+            {
+                if (radarMarker.ready)
+                    radarMarker.sourceTransform = transform;
+            }
         }
         else
         {

@@ -129,6 +129,7 @@ public class NetworkTests : EngineTest
         game.miniGameSelected = MiniGameLogic.MiniGameType.Racing;
         PhotonServer.CreateRoom("race", m.networkRooms.defaultRoomOptions, new Hashtable { { "customFull", (byte)1 } });
         PhotonServer.AddRemotePlayer("Anna", "ann1", "race");
+        PhotonServer.AddRemotePlayer("Fay", "fay1");
         int refreshed = 0;
         f.OnRefreshFriendList += () => refreshed++;
         m.networkManager.Connect(true);
@@ -139,7 +140,8 @@ public class NetworkTests : EngineTest
         Assert.True(ann.isOnline && ann.isInRoom && ann.isRoomFull);
         Assert.Equal(MiniGameLogic.MiniGameType.Racing, ann.minigameType);
         Assert.Equal(new Vector2(1, 4), ann.playersInRoom);
-        Assert.False(f.GetFriendByUPID("fay1").isOnline);
+        Friend fay = f.GetFriendByUPID("fay1");
+        Assert.True(fay.isOnline && !fay.isInRoom && !fay.isRoomFull);
         Assert.Equal(1, refreshed);
         f.RemoveFriend("ann1");
         f.RemoveFriend("fay1");
@@ -170,6 +172,7 @@ public class NetworkTests : EngineTest
         Step();
         Assert.Equal(new[] { "Bob joined", "Bob left" }, m.guiGameLogic.pnChat.GetComponent<ChatPanel>().lines);
         Assert.Single(cars);
+        Assert.Equal(1, m.guiGameLogic.pnNetworkRadar.transform.childCount);
         m.networkManager.Disconnect();
         Step();
         Assert.Empty(cars);
@@ -189,6 +192,26 @@ public class NetworkTests : EngineTest
         Transform marker = m.guiGameLogic.pnNetworkRadar.transform.GetChild(0);
         Assert.Equal("Marker#" + bobsCar.GetComponent<PhotonView>().viewID, marker.name);
         Assert.Equal(0.4f, marker.GetComponent<UITexture>().color.a);
+        Assert.True(NoErrors());
+    }
+
+    // Bob's car, made before this client joined, arrives on joining; the own car is spawned once it has
+    // arrived (at (5,0,5) facing +z), and Bob's marker, to its left, sits at the arc's left end.
+    [Fact]
+    public void CarsMadeBeforeJoiningArriveAndTheirMarkersFollowTheOwnCar()
+    {
+        Build();
+        PhotonPlayer bob = PhotonServer.AddRemotePlayer("Bob", "bob1", "r");
+        CarOf(bob, spawn.position - Vector3.right);
+        game.OnRemoteCarInstantiated += (car, owner) =>
+        {
+            if (!m.gameLogic.currentCar)
+                game.InstantiatePlayerCar();
+        };
+        Join();
+        Assert.True(game.carsByPlayers.ContainsKey(new NP(bob)));
+        Vector3 expected = uiCamera.ViewportToWorldPoint(new Vector3(0.5f - 260 / 1280f, 0.5f));
+        Assert.True(Vector3.Distance(expected, m.guiGameLogic.pnNetworkRadar.transform.GetChild(0).position) < 0.001f);
         Assert.True(NoErrors());
     }
 

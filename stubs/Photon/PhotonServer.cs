@@ -50,6 +50,27 @@ public static class PhotonServer
         public GameObject gameObject;
     }
 
+    // A network object a remote player made in its room: the server keeps it for the clients that join
+    // later, until its owner leaves. Its view IDs are fixed when a client first gets it.
+    private sealed class KeptObject
+    {
+        public readonly Room room;
+        public readonly PhotonPlayer owner;
+        public readonly string prefabName;
+        public readonly Vector3 position;
+        public readonly Quaternion rotation;
+        public int[] viewIds;
+
+        public KeptObject(PhotonPlayer owner, string prefabName, Vector3 position, Quaternion rotation)
+        {
+            room = owner.roomField;
+            this.owner = owner;
+            this.prefabName = prefabName;
+            this.position = position;
+            this.rotation = rotation;
+        }
+    }
+
     public const int Ping = 50;
 
     // Photon's operation error codes, as sent in the failure callbacks' object[] { code, message }.
@@ -62,6 +83,7 @@ public static class PhotonServer
     private static readonly List<Room> rooms = new List<Room>();
     private static readonly List<PhotonPlayer> remotePlayers = new List<PhotonPlayer>();
     private static readonly List<Instantiated> instantiated = new List<Instantiated>();
+    private static readonly List<KeptObject> keptObjects = new List<KeptObject>();
     private static readonly List<SentState> sentStates = new List<SentState>();
     private static readonly List<SentInstantiation> sentInstantiations = new List<SentInstantiation>();
     private static readonly List<Action> pending = new List<Action>();
@@ -97,6 +119,7 @@ public static class PhotonServer
         rooms.Clear();
         remotePlayers.Clear();
         instantiated.Clear();
+        keptObjects.Clear();
         sentStates.Clear();
         sentInstantiations.Clear();
         pending.Clear();
@@ -228,18 +251,20 @@ public static class PhotonServer
         return ExecuteRpc(view, methodName, parameters ?? new object[0], sender, PhotonNetwork.time);
     }
 
-    // A remote player in the local client's room instantiates a network object (owner = them, isMine false).
+    // A remote player instantiates a network object in its room (owner = them, isMine false). The local
+    // client gets it now when it is in that room, else when it joins the room while the owner is there.
     public static GameObject Instantiate(PhotonPlayer owner, string prefabName, Vector3 position,
         Quaternion rotation)
     {
         CheckRemote(owner);
-        if (!InLocalRoom(owner))
+        if (owner.roomField == null)
         {
-            Debug.LogWarning("Instantiate of " + prefabName + " by " + owner
-                + " not received: the owner is not in the local room.");
+            Debug.LogWarning("Instantiate of " + prefabName + " by " + owner + " dropped: the owner is not in a room.");
             return null;
         }
-        return InstantiateFor(owner, prefabName, position, rotation);
+        KeptObject kept = new KeptObject(owner, prefabName, position, rotation);
+        keptObjects.Add(kept);
+        return InLocalRoom(owner) ? InstantiateKept(kept) : null;
     }
 
     // A serialized state from a remote player reaches the observed component of its view (a reading
@@ -583,6 +608,13 @@ public static class PhotonServer
             Engine.SendToAll("OnCreatedRoom");
         }
         Engine.SendToAll("OnJoinedRoom");
+        foreach (KeptObject kept in keptObjects.ToArray())
+        {
+            if (ReferenceEquals(kept.room, room))
+            {
+                InstantiateKept(kept);
+            }
+        }
     }
 
     internal static bool LeaveRoom()
@@ -743,8 +775,19 @@ public static class PhotonServer
 
     // ==== Network objects, RPCs and serialization ====
 
+    private static GameObject InstantiateKept(KeptObject kept)
+    {
+        GameObject go = InstantiateFor(kept.owner, kept.prefabName, kept.position, kept.rotation, kept.viewIds);
+        if (go != null && kept.viewIds == null)
+        {
+            kept.viewIds = Array.ConvertAll(go.GetComponentsInChildren<PhotonView>(true), view => view.viewID);
+        }
+        return go;
+    }
+
+    // Given view IDs are reused (an object the server kept); else the owner's next ones are taken.
     internal static GameObject InstantiateFor(PhotonPlayer owner, string prefabName, Vector3 position,
-        Quaternion rotation)
+        Quaternion rotation, int[] viewIds = null)
     {
         GameObject prefab = Resources.Load(prefabName, typeof(GameObject)) as GameObject;
         if (prefab == null)
@@ -760,11 +803,15 @@ public static class PhotonServer
                 + "This prefab does not have one: " + prefabName);
             return null;
         }
-        int[] ids = new int[prefabViews.Length];
-        for (int i = 0; i < ids.Length; i++)
+        int[] ids = viewIds;
+        if (ids == null)
         {
-            owner.lastViewSubId++;
-            ids[i] = owner.ID * 1000 + owner.lastViewSubId;
+            ids = new int[prefabViews.Length];
+            for (int i = 0; i < ids.Length; i++)
+            {
+                owner.lastViewSubId++;
+                ids[i] = owner.ID * 1000 + owner.lastViewSubId;
+            }
         }
 
         // The prefab's views carry the network values while it is copied, so the copy's Awake sees them.
@@ -1094,6 +1141,7 @@ public static class PhotonServer
         room.players.Remove(player);
         room.UpdatePlayerCount();
         player.roomField = null;
+        keptObjects.RemoveAll(kept => ReferenceEquals(kept.owner, player));
         bool wasMaster = room.masterClientId == player.ID;
         if (wasMaster)
         {

@@ -45,12 +45,7 @@ namespace UnityEngine
 
         public override bool Equals(object other)
         {
-            Object o = other as Object;
-            if (other != null && o == null)
-            {
-                return false;
-            }
-            return this == o;
+            return ReferenceEquals(this, other);
         }
 
         public override int GetHashCode()

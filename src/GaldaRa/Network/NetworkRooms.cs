@@ -51,13 +51,14 @@ namespace GaldaRa.Network
         }
 
         /// <summary>
-        /// x = players in the room, y = its maximum; (0, 0) when the room is unknown.
+        /// x = players in the room, y = its maximum; 0 of the connection's room size when the room is
+        /// unknown.
         /// </summary>
         public Vector2 GetPlayersInRoom(string roomName)
         {
             RoomInfo room = GetRoom(roomName);
             if (room == null)
-                return Vector2.zero;
+                return new Vector2(0f, Manager.Instance.connection.maxPlayersPerRoom);
             return new Vector2(room.playerCount, room.maxPlayers);
         }
 
