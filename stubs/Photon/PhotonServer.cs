@@ -333,12 +333,8 @@ public static class PhotonServer
         }
         state = ClientState.Connecting;
         int gen = generation;
-        Enqueue(() =>
+        EnqueueAnswer(() =>
         {
-            if (gen != generation)
-            {
-                return;
-            }
             if (failNextConnect.HasValue)
             {
                 DisconnectCause cause = failNextConnect.Value;
@@ -401,13 +397,8 @@ public static class PhotonServer
             return;
         }
         // Online the client leaves its room and the server on the next frame, as PUN completes it.
-        int gen = generation;
-        Enqueue(() =>
+        EnqueueAnswer(() =>
         {
-            if (gen != generation)
-            {
-                return;
-            }
             ServerDisconnectLocal();
             Engine.SendToAll("OnDisconnectedFromPhoton");
         });
@@ -441,10 +432,9 @@ public static class PhotonServer
         {
             return false;
         }
-        int gen = generation;
-        Enqueue(() =>
+        EnqueueAnswer(() =>
         {
-            if (gen != generation || !inLobby)
+            if (!inLobby)
             {
                 return;
             }
@@ -504,13 +494,8 @@ public static class PhotonServer
         }
         Hashtable expected = expectedProperties == null ? null : (Hashtable)expectedProperties.Clone();
         operationPending = true;
-        int gen = generation;
-        Enqueue(() =>
+        EnqueueAnswer(() =>
         {
-            if (gen != generation)
-            {
-                return;
-            }
             operationPending = false;
             AnswerRoomRequest(request, roomName, options, expected, expectedMaxPlayers);
         });
@@ -636,12 +621,8 @@ public static class PhotonServer
         }
         operationPending = true;
         int gen = generation;
-        Enqueue(() =>
+        EnqueueAnswer(() =>
         {
-            if (gen != generation)
-            {
-                return;
-            }
             operationPending = false;
             LocalLeaveRoom();
             Engine.SendToAll("OnLeftRoom");
@@ -672,13 +653,8 @@ public static class PhotonServer
         }
         string[] names = (string[])friendsToFind.Clone();
         friendsPending = true;
-        int gen = generation;
-        Enqueue(() =>
+        EnqueueAnswer(() =>
         {
-            if (gen != generation)
-            {
-                return;
-            }
             friendsPending = false;
             List<FriendInfo> answer = new List<FriendInfo>();
             foreach (string name in names)
@@ -1287,6 +1263,19 @@ public static class PhotonServer
     private static void Enqueue(Action action)
     {
         pending.Add(action);
+    }
+
+    // The server's answer on the next frame; dropped when the client disconnected in between.
+    private static void EnqueueAnswer(Action answer)
+    {
+        int gen = generation;
+        Enqueue(() =>
+        {
+            if (gen == generation)
+            {
+                answer();
+            }
+        });
     }
 
     private static void Callback(string method, params object[] args)
