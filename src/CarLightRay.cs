@@ -22,7 +22,7 @@ public class CarLightRay : MonoBehaviour {
 	public float referenceLightValue = 1f;
 	
 	private float speedInterpolation = 3f;
-	public LayerMask lampsLayerMask = (LayerMask) LayerMask.NameToLayer("LampLight");
+	public LayerMask lampsLayerMask;
 	public float lampStartOffset = -5f;
 	public float lampRayDistance = 5f;
 	
@@ -41,6 +41,12 @@ public class CarLightRay : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		objetiveLightValue = referenceLightValue;
+		// The default lamp mask is the "LampLight" layer's bit; layers can't be looked up in a field
+		// initializer.
+		if (lampsLayerMask == 0)
+		{
+			lampsLayerMask = 1 << LayerMask.NameToLayer("LampLight");
+		}
 		// Takes whichever Light is found first as the sun, and the shadow ray is cast against its
 		// direction.
 		light = FindObjectOfType<Light>();
@@ -123,6 +129,6 @@ public class CarLightRay : MonoBehaviour {
 	
 	public enum CarLightState {
 		light,
-		shadow = 0
+		shadow
 	}
 }

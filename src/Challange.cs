@@ -263,24 +263,22 @@ public class Challange : MonoBehaviour
 				// Count of zero yields infinity.
 				float proportion = 100f / this.enabledCircuits.Count;
 
-				// Loops over enabledCircuits.Count but indexes circuits, so it assumes the enabled
-				// circuits are the leading entries of circuits.
 				for (int i = 0; i < this.enabledCircuits.Count; i++)
 				{
-					this.LoadCircuitPlayerPref( this.circuits[i] );
+					this.LoadCircuitPlayerPref( this.enabledCircuits[i] );
 
-					this.circuits[i].proportion = proportion;
-					this.circuits[i].money = ChallangeConfiguration.GetChallangeCircuit_Money(key, this.circuits[i].sceneIndex);
+					this.enabledCircuits[i].proportion = proportion;
+					this.enabledCircuits[i].money = ChallangeConfiguration.GetChallangeCircuit_Money(key, this.enabledCircuits[i].sceneIndex);
 				}
 				break;
 
 			case ChallangeScoringSystem.ProportionOrMoney:
 				for (int i = 0; i < this.enabledCircuits.Count; i++)
 				{
-					this.LoadCircuitPlayerPref( this.circuits[i] );
+					this.LoadCircuitPlayerPref( this.enabledCircuits[i] );
 
-					this.circuits[i].proportion = ChallangeConfiguration.GetChallangeCircuit_Proportion(key, this.circuits[i].sceneIndex);
-					this.circuits[i].money = ChallangeConfiguration.GetChallangeCircuit_Money(key, this.circuits[i].sceneIndex);
+					this.enabledCircuits[i].proportion = ChallangeConfiguration.GetChallangeCircuit_Proportion(key, this.enabledCircuits[i].sceneIndex);
+					this.enabledCircuits[i].money = ChallangeConfiguration.GetChallangeCircuit_Money(key, this.enabledCircuits[i].sceneIndex);
 				}
 				break;
 
@@ -290,9 +288,9 @@ public class Challange : MonoBehaviour
 			case ChallangeScoringSystem.Money:
 				for (int i = 0; i < this.enabledCircuits.Count; i++)
 				{
-					this.LoadCircuitPlayerPref( this.circuits[i] );
+					this.LoadCircuitPlayerPref( this.enabledCircuits[i] );
 
-					this.circuits[i].money = ChallangeConfiguration.GetChallangeCircuit_Money(key, this.circuits[i].sceneIndex);
+					this.enabledCircuits[i].money = ChallangeConfiguration.GetChallangeCircuit_Money(key, this.enabledCircuits[i].sceneIndex);
 				}
 				break;
 		}
@@ -381,14 +379,14 @@ public class Challange : MonoBehaviour
 				// below.
 				for (int i = 0; i < this.enabledCircuits.Count; i++)
 				{
-					if (i == _currentCircuitIndex)
+					if (this.enabledCircuits[i] == this.circuits[_currentCircuitIndex])
 					{
 						continue;
 					}
 
-					if (this.circuits[i].completed)
+					if (this.enabledCircuits[i].completed)
 					{
-						progress += this.circuits[i].proportion;
+						progress += this.enabledCircuits[i].proportion;
 					}
 					else
 					{

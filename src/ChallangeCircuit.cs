@@ -225,7 +225,8 @@ public class ChallangeCircuit : MonoBehaviour
 
 	public void ShowLeaderboard(ChallangeKey key)
 	{
-		// Subscribes on every call without unsubscribing, so repeated calls add repeated handlers.
+		// Subscribed once at a time; the handler unsubscribes itself when the login succeeds.
+		MySingleton<Manager>.Instance.gameServicesManager.loginSucceedBeforeShowLeaderboardEvent -= OnLoginSucceedBeforeShowLeaderboard;
 		MySingleton<Manager>.Instance.gameServicesManager.loginSucceedBeforeShowLeaderboardEvent += OnLoginSucceedBeforeShowLeaderboard;
 		Debug.Log(ChallangeConfiguration.GetChallangeCircuit_LeaderboardId(key, this.sceneIndex));
 		MySingleton<Manager>.Instance.gameServicesManager.ShowLeaderboardOrLogin(ChallangeConfiguration.GetChallangeCircuit_LeaderboardId(key, this.sceneIndex));
@@ -233,6 +234,7 @@ public class ChallangeCircuit : MonoBehaviour
 
 	private void OnLoginSucceedBeforeShowLeaderboard()
 	{
+		MySingleton<Manager>.Instance.gameServicesManager.loginSucceedBeforeShowLeaderboardEvent -= OnLoginSucceedBeforeShowLeaderboard;
 		MySingleton<Manager>.Instance.challangeManager.ReportAllScoresWhenLoginSucceed();
 	}
 }

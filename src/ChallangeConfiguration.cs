@@ -115,7 +115,7 @@ public static class ChallangeConfiguration
 	}
 	
 	/// <summary>
-	/// Only the Trial key yields 25 here; any other key returns 0.
+	/// Trial and Crashable circuits yield 25 here; any other key returns 0.
 	/// </summary>
 	public static int GetChallangeCircuit_Proportion(ChallangeKey key, ChallangeSceneIndex sceneIndex)
 	{
@@ -128,6 +128,13 @@ public static class ChallangeConfiguration
 					case ChallangeSceneIndex._2Game_Trial_02 :
 					case ChallangeSceneIndex._2Game_Trial_03 :
 					case ChallangeSceneIndex._2Game_Trial_04 :
+						return 25;
+				}
+				break;
+
+			case ChallangeKey.Crashable:
+				switch (sceneIndex)
+				{
 					case ChallangeSceneIndex._2Game_Crashable_01:
 					case ChallangeSceneIndex._2Game_Crashable_02:
 					case ChallangeSceneIndex._2Game_Crashable_03:

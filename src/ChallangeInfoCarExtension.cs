@@ -34,9 +34,8 @@ public class ChallangeInfoCarExtension
 			{
 				case ChallangeKey.Crashable:
 					var minimumCrashes = MySingleton<Manager>.Instance.guiChallangeModeLogic.crashableChallengeManager.minimumCrashesLocal;
-					// Strictly greater than the local minimum, whereas Challange uses at least
-					// CRASHABLE_MINIMUM_SCORE.
-					this.circuitsStatus.Add(circuitsSceneIndex[i], _playerPref.totalCrashables > minimumCrashes);
+					// Reaching the local minimum counts, as Challange counts reaching CRASHABLE_MINIMUM_SCORE.
+					this.circuitsStatus.Add(circuitsSceneIndex[i], _playerPref.totalCrashables >= minimumCrashes);
 					break;
 
 				case ChallangeKey.Trial :

@@ -4,7 +4,6 @@ using Xunit;
 public class CarLightTests : EngineTest
 {
     private const int SHADOW_LAYER = 9;
-    private const int LAMP_LAYER = 10;
     private const string LIGHT = "_LightIntensity";
 
     // The sun shines from above and behind (-z), the shadow ray goes up and back; boxes long along the road.
@@ -16,7 +15,7 @@ public class CarLightTests : EngineTest
         sun.AddComponent<Light>().type = LightType.Directional;
         sun.transform.rotation = Quaternion.Euler(45f, 0f, 0f);
         shadow = Box(SHADOW_LAYER, 10f);
-        lamp = Box(LAMP_LAYER, 4f);
+        lamp = Box(LayerMask.NameToLayer("LampLight"), 4f);
     }
 
     private static GameObject Box(int layer, float height)
@@ -44,7 +43,6 @@ public class CarLightTests : EngineTest
         ray.rayOrigin = body.transform;
         ray.rayDistance = 50f;
         ray.layerMask = 1 << SHADOW_LAYER;
-        ray.lampsLayerMask = 1 << LAMP_LAYER;
         root.SetActive(true);
         return body.renderer.material;
     }

@@ -170,7 +170,9 @@ public class ChallangeTests : EngineTest
         gui.totalSpeed = 87.9f;
         gui.totalCrashables = 12;
         Engine.Step(FRAME);
+        finalPoint.SendMessage("OnTriggerEnter", new GameObject("Debris").AddComponent<BoxCollider>());
         Engine.Run(1f, FRAME);
+        Assert.True(challange.IsInCircuit());
 
         Trigger(finalPoint);
         Trigger(finalPoint);
@@ -220,6 +222,19 @@ public class ChallangeTests : EngineTest
         Assert.Equal(progress, challange.GetReward().progress);
         Save(challange, type, 12f);
         Assert.Equal(credited, Unibiller.GetCurrencyBalance(BillingManager.CURRENCY_CREDITS));
+    }
+
+    [Fact]
+    public void AnInactiveCircuitIsLeftOutOfTheReward()
+    {
+        Challange challange = Build(ChallangeType.Trial)[0];
+        challange.circuits[0].gameObject.SetActive(false);
+        Engine.Step(FRAME);
+        challange.PlayCircuit(challange.circuits[1]);
+
+        Assert.Equal(ChallangeRewardType.Car, challange.GetReward().rewardType);
+        Assert.Equal(100f, challange.GetReward().progress);
+        Assert.Equal(50f, challange.circuits[1].money);
     }
 
     [Theory]
@@ -275,7 +290,7 @@ public class ChallangeTests : EngineTest
         crashable.LoadPlayerPref();
 
         Assert.Equal(new[] { false, true, false, false }, trial.circuitsStatus.OrderBy(e => e.Key).Select(e => e.Value));
-        Assert.Equal(new[] { true, false, false, false }, crashable.circuitsStatus.OrderBy(e => e.Key).Select(e => e.Value));
+        Assert.Equal(new[] { true, true, false, false }, crashable.circuitsStatus.OrderBy(e => e.Key).Select(e => e.Value));
         Assert.False(trial.completed);
     }
 
