@@ -130,6 +130,12 @@ public class NetworkTests : EngineTest
         PhotonServer.CreateRoom("race", m.networkRooms.defaultRoomOptions, new Hashtable { { "customFull", (byte)1 } });
         PhotonServer.AddRemotePlayer("Anna", "ann1", "race");
         PhotonServer.AddRemotePlayer("Fay", "fay1");
+        f.AddFriend("gus1", "Gus", false);
+        game.miniGameSelected = MiniGameLogic.MiniGameType.Lobby;
+        RoomOptions hall = m.networkRooms.defaultRoomOptions;
+        hall.maxPlayers = 1;
+        PhotonServer.CreateRoom("hall", hall);
+        PhotonServer.AddRemotePlayer("Gus", "gus1", "hall");
         int refreshed = 0;
         f.OnRefreshFriendList += () => refreshed++;
         m.networkManager.Connect(true);
@@ -142,9 +148,11 @@ public class NetworkTests : EngineTest
         Assert.Equal(new Vector2(1, 4), ann.playersInRoom);
         Friend fay = f.GetFriendByUPID("fay1");
         Assert.True(fay.isOnline && !fay.isInRoom && !fay.isRoomFull);
+        Assert.True(f.GetFriendByUPID("gus1").isRoomFull);
         Assert.Equal(1, refreshed);
         f.RemoveFriend("ann1");
         f.RemoveFriend("fay1");
+        f.RemoveFriend("gus1");
         Assert.Empty(f.friends);
     }
 
@@ -241,18 +249,21 @@ public class NetworkTests : EngineTest
     }
 
     [Theory]
-    [InlineData("bob1", "Bob", "bob1-")]
-    [InlineData("", "Bob", "Bob-")]
-    [InlineData("", "", "")]
-    public void IgnoredPlayersAreSavedByUpidElseByName(string userId, string name, string saved)
+    [InlineData("", "bob1", "Bob", "bob1-")]
+    [InlineData("", "", "Bob", "Bob-")]
+    [InlineData("", "", "", "")]
+    [InlineData("abob1-Bobby-", "bob1", "Bob", "abob1-Bobby-bob1-")]
+    [InlineData("abob1-Bobby-", "", "Bob", "abob1-Bobby-Bob-")]
+    public void IgnoredPlayersAreSavedByUpidElseByName(string before, string userId, string name, string saved)
     {
         Build();
+        SettingsManager.SetIgnorePlayers(before);
         NP player = new NP(PhotonServer.AddRemotePlayer(name, userId));
         game.SetIgnorePlayer(player, true);
         game.SetIgnorePlayer(player, true);
         Assert.Equal(saved, SettingsManager.GetIgnorePlayers());
         game.SetIgnorePlayer(player, false);
-        Assert.Equal("", SettingsManager.GetIgnorePlayers());
+        Assert.Equal(before, SettingsManager.GetIgnorePlayers());
     }
 
     [Theory]

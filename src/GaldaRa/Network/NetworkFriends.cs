@@ -142,6 +142,10 @@ namespace GaldaRa.Network
                      byte full = (byte)roomProperties["customFull"];
                     isRoomFull = (full == 1 ? true : false);
                 }
+                else
+                {
+                    isRoomFull = (playersInRoom.x == playersInRoom.y);
+                }
             }
             else
             {

@@ -178,15 +178,15 @@ namespace GaldaRa.Network
         public void SetIgnorePlayer(NetworkPlayer player, bool ignored)
         {
             string upid = player.UPID;
-            string ignoredSets = SettingsManager.GetIgnorePlayers();
+            // A '-' put in front gives every entry a '-' on both sides, so an entry is looked up and
+            // removed whole, never as a part of another entry.
+            string ignoredSets = "-" + SettingsManager.GetIgnorePlayers();
 
             if (ignored)
             {
                 if (upid != "none")
                 {
-                    // The check is a substring test, so an upid contained in another stored entry
-                    // is treated as already present.
-                    if (!ignoredSets.Contains(upid))
+                    if (!ignoredSets.Contains("-" + upid + "-"))
                     {
                         ignoredSets += upid + "-";
                     }
@@ -199,7 +199,7 @@ namespace GaldaRa.Network
                     //Por ello, lo que se va a hacer es no AÑADIR a un jugador a la lista de jugadores ignorados, a no ser que ese nombre no
                     //esté ya en la lista, es decir, solo lo ignorará la primera vez que lo reporte. Así se asegura que si un jugador sin
                     //UPID hace algo, solo podemos ignorar el primero que encontremos
-                    if (player.name != "New Player" && !ignoredSets.Contains(player.name))
+                    if (player.name != "New Player" && !ignoredSets.Contains("-" + player.name + "-"))
                         ignoredSets += player.name + "-";
                 }
             }
@@ -207,11 +207,11 @@ namespace GaldaRa.Network
             {
                 // Un-ignoring removes both the upid form and the name form, so it covers entries
                 // added either way.
-                ignoredSets = ignoredSets.Replace(upid + "-", String.Empty);
-                ignoredSets = ignoredSets.Replace(player.name + "-", String.Empty);
+                ignoredSets = ignoredSets.Replace("-" + upid + "-", "-");
+                ignoredSets = ignoredSets.Replace("-" + player.name + "-", "-");
             }
 
-            SettingsManager.SetIgnorePlayers(ignoredSets);
+            SettingsManager.SetIgnorePlayers(ignoredSets.Substring(1));
         }
 
         /// <summary>

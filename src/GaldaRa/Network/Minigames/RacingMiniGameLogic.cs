@@ -554,6 +554,8 @@ namespace GaldaRa.Network.Minigames
                 // Written only by the master; other clients reach ChangePhase through
                 // OnRoomPropertiesChanged when this property arrives.
                 Manager.Instance.networkRooms.SetGameStatus((byte)newPhase);
+                // Sent at once, so the new phase leaves before an ad can pause the app.
+                PhotonNetwork.SendOutgoingCommands();
             }
         }
 
@@ -1150,8 +1152,8 @@ namespace GaldaRa.Network.Minigames
 
             tracks[selectedTrack].DisableTrack();
 
-            // Fixes the reset countdown's start; sending at once lets the phase change leave
-            // before an ad can pause the app.
+            // Fixes the reset countdown's start; sending at once lets the room's closing leave
+            // before an ad can pause the app (ChangePhase sends the new phase after this).
             currentServerTimestamp = PhotonNetwork.time;
             PhotonNetwork.SendOutgoingCommands();
 
