@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Xml.Linq;using CodeStage.AntiCheat.ObscuredTypes;
+using System.Xml.Linq;
+using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using Unibill;
 
