@@ -207,8 +207,7 @@ public class AchievementManager : MySingleton<AchievementManager>
 	{
 		// Reads the saved flag, not categoriesCompleted, so the result holds across sessions; only
 		// the value 1 counts as completed.
-		bool result = SettingsManager.GetAchievementCategory(category.ToString ()) == 1 ? true : false;
-		return result;
+		return SettingsManager.GetAchievementCategory(category.ToString ()) == 1;
 	}
 	
 	private void ManagePnAchievement()
@@ -234,8 +233,7 @@ public class AchievementManager : MySingleton<AchievementManager>
 	public bool CanClaimReward (Achievement achievementType)
 	{
 		// A saved value of 0 means the reward has not been taken yet.
-		bool result = SettingsManager.GetAchievement (achievementType.ToString()) == 0 ? true : false;
-		return result;
+		return SettingsManager.GetAchievement (achievementType.ToString()) == 0;
 	}
 	
 	public AchievementCategory GetCategory (Achievement achievement) 

@@ -89,35 +89,23 @@ public class AchievementsPanelLogic : MonoBehaviour {
         // Order matters: position k holds the id for challenge k + 1, as GetChallengeScores looks
         // them up.
         trialLeaderboards = new List<string>();
-        string name1 = ChallangeManager.LEADERBOARDID_TRIAL_1;
-        string name2 = ChallangeManager.LEADERBOARDID_TRIAL_2;
-        string name3 = ChallangeManager.LEADERBOARDID_TRIAL_3;
-        string name4 = ChallangeManager.LEADERBOARDID_TRIAL_4;
-        trialLeaderboards.Add(name1);
-        trialLeaderboards.Add(name2);
-        trialLeaderboards.Add(name3);
-        trialLeaderboards.Add(name4);
+        trialLeaderboards.Add(ChallangeManager.LEADERBOARDID_TRIAL_1);
+        trialLeaderboards.Add(ChallangeManager.LEADERBOARDID_TRIAL_2);
+        trialLeaderboards.Add(ChallangeManager.LEADERBOARDID_TRIAL_3);
+        trialLeaderboards.Add(ChallangeManager.LEADERBOARDID_TRIAL_4);
 
         
         radarLeaderboards = new List<string>();
-        string nameRadar1 = ChallangeManager.LEADERBOARDID_RADAR_1;
-        string nameRadar2 = ChallangeManager.LEADERBOARDID_RADAR_2;
-        string nameRadar3 = ChallangeManager.LEADERBOARDID_RADAR_3;
-        string nameRadar4 = ChallangeManager.LEADERBOARDID_RADAR_4;
-        radarLeaderboards.Add(nameRadar1);
-        radarLeaderboards.Add(nameRadar2);
-        radarLeaderboards.Add(nameRadar3);
-        radarLeaderboards.Add(nameRadar4);
+        radarLeaderboards.Add(ChallangeManager.LEADERBOARDID_RADAR_1);
+        radarLeaderboards.Add(ChallangeManager.LEADERBOARDID_RADAR_2);
+        radarLeaderboards.Add(ChallangeManager.LEADERBOARDID_RADAR_3);
+        radarLeaderboards.Add(ChallangeManager.LEADERBOARDID_RADAR_4);
         
         crashLeaderboards = new List<string>();
-        string nameCrashable1 = ChallangeManager.LEADERBOARDID_CRASHABLE_1;
-        string nameCrashable2 = ChallangeManager.LEADERBOARDID_CRASHABLE_2;
-        string nameCrashable3 = ChallangeManager.LEADERBOARDID_CRASHABLE_3;
-        string nameCrashable4 = ChallangeManager.LEADERBOARDID_CRASHABLE_4;
-        crashLeaderboards.Add(nameCrashable1);
-        crashLeaderboards.Add(nameCrashable2);
-        crashLeaderboards.Add(nameCrashable3);
-        crashLeaderboards.Add(nameCrashable4);
+        crashLeaderboards.Add(ChallangeManager.LEADERBOARDID_CRASHABLE_1);
+        crashLeaderboards.Add(ChallangeManager.LEADERBOARDID_CRASHABLE_2);
+        crashLeaderboards.Add(ChallangeManager.LEADERBOARDID_CRASHABLE_3);
+        crashLeaderboards.Add(ChallangeManager.LEADERBOARDID_CRASHABLE_4);
         
         // This runs before GetCollectables so each collectable's collected flag is set before
         // countdata totals it.
@@ -158,10 +146,10 @@ public class AchievementsPanelLogic : MonoBehaviour {
 
 
 
-            List<List<CollectablesEntryInfo>> temp_collectablesEntry = GetCollectables();
-            List<List<AchievementsEntryInfo>> temp_achievementsEntry = GetAchievements();
+            List<List<CollectablesEntryInfo>> collectablesEntry = GetCollectables();
+            List<List<AchievementsEntryInfo>> achievementsEntry = GetAchievements();
             
-            UIref.Init(carsEntry, challengesEntry,temp_collectablesEntry,temp_achievementsEntry);
+            UIref.Init(carsEntry, challengesEntry,collectablesEntry,achievementsEntry);
 
             initialize = true;
         }
@@ -239,8 +227,7 @@ public class AchievementsPanelLogic : MonoBehaviour {
 				entry.unlockInfo[0].carPrice = System.Convert.ToInt32(5500);
 
                 // The credits balance is truncated to int.
-                int playerMoney = (int)Unibiller.GetCurrencyBalance("credits");
-                entry.unlockInfo[0].playerMoney = playerMoney;
+                entry.unlockInfo[0].playerMoney = (int)Unibiller.GetCurrencyBalance("credits");
 
                 switch (carInfo.challegeRewardType)
                 {
@@ -277,8 +264,7 @@ public class AchievementsPanelLogic : MonoBehaviour {
 
 				entry.unlockInfo[0].carPrice = System.Convert.ToInt32(3500);
 
-                int playerMoney = (int)Unibiller.GetCurrencyBalance("credits");
-                entry.unlockInfo[0].playerMoney = playerMoney;
+                entry.unlockInfo[0].playerMoney = (int)Unibiller.GetCurrencyBalance("credits");
 
 
                 retVal.Add(entry);
@@ -293,8 +279,7 @@ public class AchievementsPanelLogic : MonoBehaviour {
                 entry.entryView = CarEntryView.BuyOption;
                 entry.unlockInfo[0].carPrice = System.Convert.ToInt32(3500);
 
-                int playerMoney = (int)Unibiller.GetCurrencyBalance("credits");
-                entry.unlockInfo[0].playerMoney = playerMoney;
+                entry.unlockInfo[0].playerMoney = (int)Unibiller.GetCurrencyBalance("credits");
 
                 retVal.Add(entry);
             }
@@ -308,8 +293,7 @@ public class AchievementsPanelLogic : MonoBehaviour {
                 entry.entryView = CarEntryView.BuyPack;
 				entry.unlockInfo[0].carPrice = System.Convert.ToInt32(5500);
 
-                int playerMoney = (int)Unibiller.GetCurrencyBalance("credits");
-                entry.unlockInfo[0].playerMoney = playerMoney;
+                entry.unlockInfo[0].playerMoney = (int)Unibiller.GetCurrencyBalance("credits");
 
 
                 retVal.Add(entry);

@@ -38,8 +38,7 @@ public class InfoCar : MonoBehaviour
   	{
       	get
       	{
-        	bool result = !(challegeRewardType == ChallengeRewardType.NONE);
-        	return result;
+        	return !(challegeRewardType == ChallengeRewardType.NONE);
       	}
   	}
 
