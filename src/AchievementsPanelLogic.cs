@@ -224,7 +224,7 @@ public class AchievementsPanelLogic : MonoBehaviour {
                 entry.entryView = CarEntryView.BuyPackAndChallenge;
 				// A car that has both a pack and a challenge reward shows the pack price, and its
 				// credits balance is read at build time.
-				entry.unlockInfo[0].carPrice = System.Convert.ToInt32(5500);
+				entry.unlockInfo[0].carPrice = 5500;
 
                 // The credits balance is truncated to int.
                 entry.unlockInfo[0].playerMoney = (int)Unibiller.GetCurrencyBalance("credits");
@@ -262,7 +262,7 @@ public class AchievementsPanelLogic : MonoBehaviour {
                 entry.infoCar = carInfo;
                 entry.entryView = CarEntryView.BuyPack;
 
-				entry.unlockInfo[0].carPrice = System.Convert.ToInt32(3500);
+				entry.unlockInfo[0].carPrice = 3500;
 
                 entry.unlockInfo[0].playerMoney = (int)Unibiller.GetCurrencyBalance("credits");
 
@@ -277,7 +277,7 @@ public class AchievementsPanelLogic : MonoBehaviour {
                 entry.carID = carInfo.id;
                 entry.infoCar = carInfo;
                 entry.entryView = CarEntryView.BuyOption;
-                entry.unlockInfo[0].carPrice = System.Convert.ToInt32(3500);
+                entry.unlockInfo[0].carPrice = 3500;
 
                 entry.unlockInfo[0].playerMoney = (int)Unibiller.GetCurrencyBalance("credits");
 
@@ -291,7 +291,7 @@ public class AchievementsPanelLogic : MonoBehaviour {
                 entry.carID = carInfo.id;
                 entry.infoCar = carInfo;
                 entry.entryView = CarEntryView.BuyPack;
-				entry.unlockInfo[0].carPrice = System.Convert.ToInt32(5500);
+				entry.unlockInfo[0].carPrice = 5500;
 
                 entry.unlockInfo[0].playerMoney = (int)Unibiller.GetCurrencyBalance("credits");
 

@@ -71,7 +71,7 @@ public class CarLightRay : MonoBehaviour {
 		// that the maximum is used. At 16.67 m/s the rate is 0.5 * 0.33 = 0.165.
 		if( forwardSpeed < MaxSpeedMS && forwardSpeed > 0.5f){
 			CurrentSpeedInterpolation = 
-				Mathf.Abs((float)forwardSpeed / MaxSpeedMS) * speedInterpolationMax;
+				Mathf.Abs(forwardSpeed / MaxSpeedMS) * speedInterpolationMax;
 		}
 		else if( forwardSpeed < 0.5f){
 			CurrentSpeedInterpolation = speedInterpolationMin;

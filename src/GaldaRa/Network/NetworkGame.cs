@@ -227,7 +227,7 @@ namespace GaldaRa.Network
         {
             // This expects an InfoZone and a GamePersistentInfo in the scene; either missing
             // throws here.
-            InfoZone infoZone = FindObjectOfType<InfoZone>() as InfoZone;
+            InfoZone infoZone = FindObjectOfType<InfoZone>();
             infoZone.DisableWorkshops();
             FindObjectOfType<GamePersistentInfo>().EnableNetworkBounds();
 
@@ -236,10 +236,10 @@ namespace GaldaRa.Network
                 infoZone.collectablesZoneParent.SetActive(false);
             }
 
-            GamePersistentInfo pinfo = FindObjectOfType<GamePersistentInfo>() as GamePersistentInfo;
+            GamePersistentInfo pinfo = FindObjectOfType<GamePersistentInfo>();
             pinfo.collectablesAllZones.SetActive(false);
 
-            ChallangeModeManager cmm = FindObjectOfType<ChallangeModeManager>() as ChallangeModeManager;
+            ChallangeModeManager cmm = FindObjectOfType<ChallangeModeManager>();
             if (cmm != null)
             {
                 cmm.gameObject.SetActive(false);
