@@ -212,7 +212,7 @@ public class Challange : MonoBehaviour
 	/// </summary>
 	public bool IsInCircuit()
 	{
-		return _currentCircuitIndex > -1 ? true : false;
+		return _currentCircuitIndex > -1;
 	}
 
 	public ChallangeCircuit GetCurrentCircuit()
@@ -248,10 +248,10 @@ public class Challange : MonoBehaviour
 		}
 		else
 		{
-			circuit.completed = (type == ChallangeType.Radar ? _playerPref.totalSpeed : _playerPref.bestTime) > 0 ? true : false;
+			circuit.completed = (type == ChallangeType.Radar ? _playerPref.totalSpeed : _playerPref.bestTime) > 0;
 		}
 
-		circuit.earnProportion = circuit.completed ? false : true;
+		circuit.earnProportion = !circuit.completed;
 	}
 
 	private void LoadPlayerPref()

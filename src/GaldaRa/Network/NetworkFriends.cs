@@ -102,7 +102,7 @@ namespace GaldaRa.Network
                 // Only the first three fields are read; anything past them is ignored, and fewer
                 // than three fields throws.
                 result[i] = new Friend(friendRaw[0], friendRaw[1], 
-                    friendRaw[2] == "1" ? true : false);
+                    friendRaw[2] == "1");
             }
 
             return result;
@@ -140,7 +140,7 @@ namespace GaldaRa.Network
                     // Racing rooms always report 4 as the maximum, whatever the API returned.
                     playersInRoom.y = (float)4;
                      byte full = (byte)roomProperties["customFull"];
-                    isRoomFull = (full == 1 ? true : false);
+                    isRoomFull = (full == 1);
                 }
                 else
                 {
