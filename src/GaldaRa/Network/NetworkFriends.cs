@@ -137,8 +137,8 @@ namespace GaldaRa.Network
                 //RACING VALUES
                 if (minigameType == MiniGameLogic.MiniGameType.Racing)
                 {
-                    // Racing rooms always report 4 as the maximum, whatever the API returned.
-                    playersInRoom.y = (float)4;
+                    // Racing rooms always report MAX_REAL_PLAYER_COUNT as the maximum, whatever the API returned.
+                    playersInRoom.y = RacingMiniGameLogic.MAX_REAL_PLAYER_COUNT;
                      byte full = (byte)roomProperties["customFull"];
                     isRoomFull = (full == 1);
                 }

@@ -399,7 +399,7 @@ namespace GaldaRa.Network.Minigames
                     }
                     // Four ready players, or everyone in the room ready, ends the ad pause early
                     // and starts the next round.
-                    if (playersReadyCount == 4 || playersReadyCount == playerCount)
+                    if (playersReadyCount == MAX_REAL_PLAYER_COUNT || playersReadyCount == playerCount)
                     {
                         ChangePhase(MiniGamePhase.Waiting);
                     }
@@ -1234,7 +1234,7 @@ namespace GaldaRa.Network.Minigames
                 if (playersReadyCount == 1)
                 {
                     PhotonNetwork.SetMasterClient(yourPlayer.player);
-                    if (playerCount < 4)
+                    if (playerCount < MAX_REAL_PLAYER_COUNT)
                     {
                         Manager.Instance.networkRooms.SetCustomFull(false);
                     }
