@@ -268,7 +268,7 @@ public static class ChallangeConfiguration
 	/// <summary>
 	/// Adding the same identifier twice throws, so the dictionary must be empty or lack these keys.
 	/// </summary>
-	public static void InitializePlayerPrefs(System.Collections.Generic.Dictionary<ChallangePlayerPrefIdentifier, ChallangePlayerPref> playerPrefs)
+	public static void InitializePlayerPrefs(Dictionary<ChallangePlayerPrefIdentifier, ChallangePlayerPref> playerPrefs)
 	{
 		// TRIAL
 		AddPlayerPrefs(ChallangeKey.Trial, ChallangeSceneIndex._2Game_Trial_01, playerPrefs);
@@ -289,7 +289,7 @@ public static class ChallangeConfiguration
 		AddPlayerPrefs(ChallangeKey.Crashable, ChallangeSceneIndex._2Game_Crashable_04, playerPrefs);
 	}
 
-	private static void AddPlayerPrefs(ChallangeKey key, ChallangeSceneIndex sceneIndex, System.Collections.Generic.Dictionary<ChallangePlayerPrefIdentifier, ChallangePlayerPref> playerPrefs)
+	private static void AddPlayerPrefs(ChallangeKey key, ChallangeSceneIndex sceneIndex, Dictionary<ChallangePlayerPrefIdentifier, ChallangePlayerPref> playerPrefs)
 	{
 		var identifier = new ChallangePlayerPrefIdentifier(key, sceneIndex);
 		

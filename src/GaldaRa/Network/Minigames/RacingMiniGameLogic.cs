@@ -1177,7 +1177,7 @@ namespace GaldaRa.Network.Minigames
         /// </summary>
         private void ReplaceLayerHierarchically(Transform parentTransform, String previousLayerName, String newLayerName)
         {
-            for (int i = 0; i < parentTransform.transform.childCount; i++)
+            for (int i = 0; i < parentTransform.childCount; i++)
             {
                 Transform currentTransform = parentTransform.GetChild(i);
                 // Only children with the old layer are changed, so other layers inside the car
