@@ -88,7 +88,6 @@ public static class PhotonServer
     private static readonly List<SentInstantiation> sentInstantiations = new List<SentInstantiation>();
     private static readonly List<Action> pending = new List<Action>();
     private static readonly HashSet<PhotonView> warnedViews = new HashSet<PhotonView>();
-    private static DisconnectCause? failNextConnect;
 
     // ---- Local client state ----
     internal static PhotonPlayer localPlayer;
@@ -124,7 +123,6 @@ public static class PhotonServer
         sentInstantiations.Clear();
         pending.Clear();
         warnedViews.Clear();
-        failNextConnect = null;
         localPlayer = new PhotonPlayer(true, -1, "");
         state = ClientState.Disconnected;
         offline = false;
@@ -295,7 +293,8 @@ public static class PhotonServer
     }
 
     // The local client's connection drops: OnConnectionFail(cause) then OnDisconnectedFromPhoton
-    // (OnFailedToConnectToPhoton(cause) instead while still connecting).
+    // (OnFailedToConnectToPhoton(cause) instead while still connecting, after OnPhotonMaxCccuReached
+    // when that is the cause).
     public static void DropConnection(DisconnectCause cause)
     {
         if (offline || state == ClientState.Disconnected)
@@ -305,14 +304,12 @@ public static class PhotonServer
         }
         bool wasConnecting = state == ClientState.Connecting;
         ServerDisconnectLocal();
+        if (wasConnecting && cause == DisconnectCause.MaxCcuReached)
+        {
+            Callback("OnPhotonMaxCccuReached");
+        }
         Callback(wasConnecting ? "OnFailedToConnectToPhoton" : "OnConnectionFail", cause);
         Callback("OnDisconnectedFromPhoton");
-    }
-
-    // The next ConnectUsingSettings fails with this cause (MaxCcuReached also raises OnPhotonMaxCccuReached).
-    public static void FailNextConnect(DisconnectCause cause)
-    {
-        failNextConnect = cause;
     }
 
     // ==== Client requests (called by PhotonNetwork and friends) ====
@@ -335,20 +332,6 @@ public static class PhotonServer
         int gen = generation;
         EnqueueAnswer(() =>
         {
-            if (failNextConnect.HasValue)
-            {
-                DisconnectCause cause = failNextConnect.Value;
-                failNextConnect = null;
-                state = ClientState.Disconnected;
-                generation++;
-                if (cause == DisconnectCause.MaxCcuReached)
-                {
-                    Engine.SendToAll("OnPhotonMaxCccuReached");
-                }
-                Engine.SendToAll("OnFailedToConnectToPhoton", cause);
-                Engine.SendToAll("OnDisconnectedFromPhoton");
-                return;
-            }
             state = ClientState.Connected;
             if (localPlayer.userIdField == null)
             {
