@@ -73,12 +73,7 @@ public static class PhotonNetwork
     {
         get
         {
-            if (PhotonServer.offline)
-            {
-                return true;
-            }
-            Room current = PhotonServer.currentRoom;
-            return current != null && current.masterClientId == PhotonServer.localPlayer.ID;
+            return PhotonServer.offline || PhotonServer.localPlayer.isMasterClient;
         }
     }
 
@@ -132,11 +127,6 @@ public static class PhotonNetwork
         PhotonServer.DisconnectLocal();
     }
 
-    public static bool LeaveLobby()
-    {
-        return PhotonServer.LeaveLobby();
-    }
-
     public static RoomInfo[] GetRoomList()
     {
         return PhotonServer.GetRoomList();
@@ -161,11 +151,6 @@ public static class PhotonNetwork
     {
         return PhotonServer.RequestRoom(PhotonServer.RoomRequest.JoinRandom, null, null,
             expectedCustomRoomProperties, expectedMaxPlayers);
-    }
-
-    public static bool LeaveRoom()
-    {
-        return PhotonServer.LeaveRoom();
     }
 
     public static bool SetMasterClient(PhotonPlayer masterClientPlayer)

@@ -76,7 +76,6 @@ public static class PhotonServer
     // Photon's operation error codes, as sent in the failure callbacks' object[] { code, message }.
     private const short GameIdAlreadyExists = 32766;
     private const short GameFull = 32765;
-    private const short GameClosed = 32764;
     private const short NoRandomMatchFound = 32760;
 
     // ---- Server state ----
@@ -347,7 +346,7 @@ public static class PhotonServer
         return true;
     }
 
-    // Back on the master server (after connecting or leaving a room): the lobby when autoJoinLobby.
+    // On the master server after connecting: the lobby when autoJoinLobby.
     private static void EnterMaster()
     {
         if (PhotonNetwork.autoJoinLobby)
@@ -409,24 +408,6 @@ public static class PhotonServer
         Callback("OnConnectedToMaster");
     }
 
-    internal static bool LeaveLobby()
-    {
-        if (!inLobby || state != ClientState.Connected)
-        {
-            return false;
-        }
-        EnqueueAnswer(() =>
-        {
-            if (!inLobby)
-            {
-                return;
-            }
-            inLobby = false;
-            Engine.SendToAll("OnLeftLobby");
-        });
-        return true;
-    }
-
     internal static RoomInfo[] GetRoomList()
     {
         List<RoomInfo> list = new List<RoomInfo>();
@@ -436,10 +417,7 @@ public static class PhotonServer
         }
         foreach (Room room in rooms)
         {
-            if (room.visible)
-            {
-                list.Add(room.Snapshot());
-            }
+            list.Add(room.Snapshot());
         }
         return list.ToArray();
     }
@@ -456,14 +434,7 @@ public static class PhotonServer
             }
             // Offline, the client makes its own room at once; only the callbacks wait for the next frame.
             Room room = new Room(roomName ?? "offline room", options);
-            room.isOffline = true;
-            room.players.Add(localPlayer);
-            room.UpdatePlayerCount();
-            localPlayer.actorId = 1;
-            localPlayer.lastViewSubId = 0;
-            localPlayer.roomField = room;
-            room.masterClientId = 1;
-            room.nextActorId = 2;
+            ServerJoin(room, localPlayer);
             currentRoom = room;
             Callback("OnCreatedRoom");
             Callback("OnJoinedRoom");
@@ -514,29 +485,20 @@ public static class PhotonServer
             return;
         }
 
-        object[] failure = null;
-        if (!room.open)
+        if (IsFull(room))
         {
-            failure = new object[] { GameClosed, "Game closed" };
-        }
-        else if (IsFull(room))
-        {
-            failure = new object[] { GameFull, "Game full" };
-        }
-        if (failure != null)
-        {
-            Engine.SendToAll("OnPhotonJoinRoomFailed", (object)failure);
+            Engine.SendToAll("OnPhotonJoinRoomFailed", (object)new object[] { GameFull, "Game full" });
             return;
         }
         LocalEnterRoom(room, false);
     }
 
-    // Open, visible and not full rooms (oldest first) whose lobby-listed properties match.
+    // Rooms not full (oldest first) whose lobby-listed properties match.
     private static Room FindRandomRoom(Hashtable expected, byte expectedMaxPlayers)
     {
         foreach (Room room in rooms)
         {
-            if (!room.open || !room.visible || IsFull(room))
+            if (IsFull(room))
             {
                 continue;
             }
@@ -585,38 +547,6 @@ public static class PhotonServer
         }
     }
 
-    internal static bool LeaveRoom()
-    {
-        if (currentRoom == null)
-        {
-            Debug.LogWarning("PhotonNetwork.room is null. You don't have to call LeaveRoom() when you're not in one.");
-            return false;
-        }
-        if (offline)
-        {
-            LocalLeaveRoom();
-            Callback("OnLeftRoom");
-            return true;
-        }
-        if (operationPending)
-        {
-            return false;
-        }
-        operationPending = true;
-        int gen = generation;
-        EnqueueAnswer(() =>
-        {
-            operationPending = false;
-            LocalLeaveRoom();
-            Engine.SendToAll("OnLeftRoom");
-            if (gen == generation && currentRoom == null)
-            {
-                EnterMaster();
-            }
-        });
-        return true;
-    }
-
     internal static bool SetMasterClient(PhotonPlayer player)
     {
         if (offline || currentRoom == null || player == null || player.roomField != currentRoom)
@@ -646,8 +576,7 @@ public static class PhotonServer
                 info.Name = name;
                 PhotonPlayer known = FindOnline(name);
                 info.IsOnline = known != null;
-                info.Room = known != null && known.roomField != null && !known.roomField.isOffline
-                    ? known.roomField.name : "";
+                info.Room = known != null && known.roomField != null ? known.roomField.name : "";
                 answer.Add(info);
             }
             PhotonNetwork.Friends = answer;
@@ -1032,18 +961,7 @@ public static class PhotonServer
         {
             return localPlayer;
         }
-        if (currentRoom == null)
-        {
-            return null;
-        }
-        foreach (PhotonPlayer player in currentRoom.players)
-        {
-            if (player.ID == id)
-            {
-                return player;
-            }
-        }
-        return null;
+        return currentRoom == null ? null : FindInRoom(currentRoom, id);
     }
 
     private static Room NewRoom(string name, RoomOptions options)
@@ -1062,10 +980,9 @@ public static class PhotonServer
     private static void JoinAsRemote(PhotonPlayer player, string roomName)
     {
         Room room = FindRoom(roomName) ?? NewRoom(roomName, new RoomOptions());
-        if (!room.open || IsFull(room))
+        if (IsFull(room))
         {
-            Debug.LogWarning(player + " could not join room '" + roomName + "': it is "
-                + (room.open ? "full" : "closed") + ".");
+            Debug.LogWarning(player + " could not join room '" + roomName + "': it is full.");
             return;
         }
         ServerJoin(room, player);
@@ -1134,7 +1051,7 @@ public static class PhotonServer
             return;
         }
         currentRoom = null;
-        if (room.isOffline)
+        if (offline)
         {
             room.players.Remove(localPlayer);
             localPlayer.roomField = null;

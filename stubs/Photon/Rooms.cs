@@ -6,8 +6,6 @@ public class RoomInfo
 {
     protected string nameField;
     protected Hashtable customPropertiesField = new Hashtable();
-    protected bool openField = true;
-    protected bool visibleField = true;
     protected int maxPlayersField;
     protected int playerCountField;
 
@@ -17,15 +15,12 @@ public class RoomInfo
     }
 
     // A snapshot as the lobby lists it: only the custom properties listed for the lobby.
-    internal RoomInfo(string roomName, Hashtable lobbyProperties, int playerCount, int maxPlayers, bool open,
-        bool visible)
+    internal RoomInfo(string roomName, Hashtable lobbyProperties, int playerCount, int maxPlayers)
     {
         nameField = roomName;
         customPropertiesField = lobbyProperties;
         playerCountField = playerCount;
         maxPlayersField = maxPlayers;
-        openField = open;
-        visibleField = visible;
     }
 
     public string name
@@ -43,16 +38,6 @@ public class RoomInfo
         get { return maxPlayersField; }
     }
 
-    public bool open
-    {
-        get { return openField; }
-    }
-
-    public bool visible
-    {
-        get { return visibleField; }
-    }
-
     public Hashtable customProperties
     {
         get { return customPropertiesField; }
@@ -60,8 +45,7 @@ public class RoomInfo
 
     public override string ToString()
     {
-        return string.Format("Room: '{0}' {1},{2} {3}/{4} players.", nameField, visibleField ? "visible" : "hidden",
-            openField ? "open" : "closed", playerCountField, maxPlayersField);
+        return string.Format("Room: '{0}' visible,open {1}/{2} players.", nameField, playerCountField, maxPlayersField);
     }
 
     public string ToStringFull()
@@ -76,7 +60,6 @@ public class Room : RoomInfo
     internal readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
     internal int masterClientId;
     internal int nextActorId = 1;
-    internal bool isOffline;
     internal string[] lobbyKeys = new string[0];
 
     internal Room(string roomName, RoomOptions options) : base(roomName)
@@ -125,7 +108,7 @@ public class Room : RoomInfo
                 lobbyProperties[key] = value;
             }
         }
-        return new RoomInfo(nameField, lobbyProperties, players.Count, maxPlayersField, openField, visibleField);
+        return new RoomInfo(nameField, lobbyProperties, players.Count, maxPlayersField);
     }
 }
 
