@@ -7,13 +7,6 @@ namespace UnityEngine
 {
     public static class Application
     {
-        private static string loadedLevel = "";
-
-        internal static void ResetLevel()
-        {
-            loadedLevel = "";
-        }
-
         // Destroys the scene objects, then loads the scene.
         public static void LoadLevel(string name)
         {
@@ -24,8 +17,6 @@ namespace UnityEngine
                     Engine.DestroyNow(go);
                 }
             }
-            loadedLevel = name;
-            Time.levelLoadTime = Time.time;
             LoadLevelAdditive(name);
         }
 

@@ -15,8 +15,6 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
 
-        internal static float levelLoadTime;
-
         // Sums kept in double so that many small steps add up without drift.
         internal static double timeSum;
         internal static double unscaledTimeSum;
@@ -48,7 +46,7 @@ namespace UnityEngine
         private static readonly List<PendingDestroy> pendingDestroys = new List<PendingDestroy>();
         private static readonly Dictionary<string, Object> prefabs = new Dictionary<string, Object>();
         private static readonly Dictionary<string, Action<GameObject>> scenes = new Dictionary<string, Action<GameObject>>();
-        private static readonly Dictionary<string, MethodInfo[]> methodCache = new Dictionary<string, MethodInfo[]>();
+        private static readonly Dictionary<(Type, string), MethodInfo[]> methodCache = new Dictionary<(Type, string), MethodInfo[]>();
         private static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
 
         public static readonly List<string> log = new List<string>();
@@ -150,7 +148,6 @@ namespace UnityEngine
             PlayerPrefs.DeleteAll();
             LayerMask.ResetNames();
             Physics.ResetIgnored();
-            Application.ResetLevel();
             building = 0;
             Time.timeSum = 0;
             Time.unscaledTimeSum = 0;
@@ -160,7 +157,6 @@ namespace UnityEngine
             Time.unscaledDeltaTime = 0f;
             Time.timeScale = 1f;
             Time.frameCount = 0;
-            Time.levelLoadTime = 0f;
             log.Clear();
         }
 
@@ -290,7 +286,7 @@ namespace UnityEngine
         // The most derived declaration of the method (a virtual one is then dispatched once).
         private static MethodInfo FindMethod(Type type, string name, int argCount)
         {
-            string key = type.AssemblyQualifiedName + "|" + name;
+            (Type, string) key = (type, name);
             MethodInfo[] candidates;
             if (!methodCache.TryGetValue(key, out candidates))
             {
@@ -393,19 +389,9 @@ namespace UnityEngine
 
         internal static IEnumerable<T> LiveComponents<T>() where T : Component
         {
-            foreach (GameObject go in gameObjects.ToArray())
+            foreach (Object c in FindLive(typeof(T)))
             {
-                if (!go.IsLive)
-                {
-                    continue;
-                }
-                foreach (Component c in go.components.ToArray())
-                {
-                    if (!c.destroyed && c is T)
-                    {
-                        yield return (T)c;
-                    }
-                }
+                yield return (T)c;
             }
         }
 
@@ -546,7 +532,6 @@ namespace UnityEngine
                 root.name = go.name + "(Clone)";
                 root.transform.localPosition = place ? position : go.transform.position;
                 root.transform.localRotation = place ? rotation : go.transform.rotation;
-                root.transform.localScale = go.transform.localScale;
 
                 List<KeyValuePair<Component, Component>> pairs = new List<KeyValuePair<Component, Component>>();
                 foreach (GameObject orig in originals)
@@ -698,7 +683,6 @@ namespace UnityEngine
             }
             Coroutine co = new Coroutine();
             co.owner = owner;
-            co.root = routine;
             co.methodName = methodName;
             co.stack.Push(routine);
             coroutines.Add(co);
@@ -706,13 +690,11 @@ namespace UnityEngine
             return co;
         }
 
-        internal static void StopCoroutines(Component owner, string methodName, IEnumerator routine)
+        internal static void StopCoroutines(Component owner, string methodName)
         {
             foreach (Coroutine co in coroutines)
             {
-                if (co.owner == (object)owner &&
-                    (methodName == null || co.methodName == methodName) &&
-                    (routine == null || co.root == routine))
+                if (co.owner == (object)owner && (methodName == null || co.methodName == methodName))
                 {
                     co.done = true;
                 }

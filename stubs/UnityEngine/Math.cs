@@ -269,11 +269,6 @@ namespace UnityEngine
             return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
         }
 
-        public static Quaternion Euler(Vector3 euler)
-        {
-            return Euler(euler.x, euler.y, euler.z);
-        }
-
         public Vector3 eulerAngles
         {
             get
@@ -301,10 +296,6 @@ namespace UnityEngine
                     ez = 0f;
                 }
                 return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
-            }
-            set
-            {
-                this = Euler(value);
             }
         }
 
@@ -373,76 +364,6 @@ namespace UnityEngine
             float wa = (float)(Math.Sin((1 - t) * theta) / sin);
             float wb = (float)(Math.Sin(t * theta) / sin);
             return new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb);
-        }
-
-        public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
-        {
-            Vector3 a = fromDirection.normalized;
-            Vector3 b = toDirection.normalized;
-            float d = Mathf.Clamp(Vector3.Dot(a, b), -1f, 1f);
-            if (d > 0.999999f)
-            {
-                return identity;
-            }
-            Vector3 axis = Vector3.Cross(a, b);
-            if (axis.sqrMagnitude < 1E-12f)
-            {
-                // Opposite directions: turn half way round any axis perpendicular to a.
-                axis = Vector3.Cross(a, Vector3.right);
-                if (axis.sqrMagnitude < 1E-12f)
-                {
-                    axis = Vector3.Cross(a, Vector3.up);
-                }
-            }
-            return AngleAxis((float)Math.Acos(d) * Mathf.Rad2Deg, axis);
-        }
-
-        public static Quaternion LookRotation(Vector3 forward)
-        {
-            return LookRotation(forward, Vector3.up);
-        }
-
-        // The rotation whose forward (Z) is the given direction and whose up (Y) is as close to upwards as possible.
-        public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
-        {
-            Vector3 zAxis = forward.normalized;
-            if (zAxis.sqrMagnitude == 0f)
-            {
-                return identity;
-            }
-            Vector3 xAxis = Vector3.Cross(upwards, zAxis);
-            if (xAxis.sqrMagnitude < 1E-12f)
-            {
-                return FromToRotation(Vector3.forward, zAxis);
-            }
-            xAxis.Normalize();
-            Vector3 yAxis = Vector3.Cross(zAxis, xAxis);
-            float m00 = xAxis.x, m01 = yAxis.x, m02 = zAxis.x;
-            float m10 = xAxis.y, m11 = yAxis.y, m12 = zAxis.y;
-            float m20 = xAxis.z, m21 = yAxis.z, m22 = zAxis.z;
-            float trace = m00 + m11 + m22;
-            Quaternion q;
-            if (trace > 0f)
-            {
-                float s = (float)Math.Sqrt(trace + 1f) * 2f;
-                q = new Quaternion((m21 - m12) / s, (m02 - m20) / s, (m10 - m01) / s, 0.25f * s);
-            }
-            else if (m00 > m11 && m00 > m22)
-            {
-                float s = (float)Math.Sqrt(1f + m00 - m11 - m22) * 2f;
-                q = new Quaternion(0.25f * s, (m01 + m10) / s, (m02 + m20) / s, (m21 - m12) / s);
-            }
-            else if (m11 > m22)
-            {
-                float s = (float)Math.Sqrt(1f + m11 - m00 - m22) * 2f;
-                q = new Quaternion((m01 + m10) / s, 0.25f * s, (m12 + m21) / s, (m02 - m20) / s);
-            }
-            else
-            {
-                float s = (float)Math.Sqrt(1f + m22 - m00 - m11) * 2f;
-                q = new Quaternion((m02 + m20) / s, (m12 + m21) / s, 0.25f * s, (m10 - m01) / s);
-            }
-            return Normalized(q);
         }
 
         public override bool Equals(object other)

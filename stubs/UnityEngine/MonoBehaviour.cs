@@ -35,7 +35,7 @@ namespace UnityEngine
 
         public void StopCoroutine(string methodName)
         {
-            Engine.StopCoroutines(this, methodName, null);
+            Engine.StopCoroutines(this, methodName);
         }
 
         public void Invoke(string methodName, float time)
@@ -72,7 +72,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator root;
         internal string methodName;
         internal readonly System.Collections.Generic.Stack<IEnumerator> stack =
             new System.Collections.Generic.Stack<IEnumerator>();

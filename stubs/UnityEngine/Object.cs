@@ -296,7 +296,7 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             List<Component> found = new List<Component>();
-            CollectInChildren(typeof(T), includeInactive, found, false);
+            CollectInChildren(typeof(T), includeInactive, found);
             T[] result = new T[found.Count];
             for (int i = 0; i < found.Count; i++)
             {
@@ -305,7 +305,7 @@ namespace UnityEngine
             return result;
         }
 
-        private void CollectInChildren(Type type, bool includeInactive, List<Component> found, bool firstOnly)
+        private void CollectInChildren(Type type, bool includeInactive, List<Component> found)
         {
             if (!includeInactive && !activeInHierarchy)
             {
@@ -316,19 +316,11 @@ namespace UnityEngine
                 if (!c.destroyed && type.IsInstanceOfType(c))
                 {
                     found.Add(c);
-                    if (firstOnly)
-                    {
-                        return;
-                    }
                 }
             }
             foreach (Transform child in transformComponent.children)
             {
-                child.gameObject.CollectInChildren(type, includeInactive, found, firstOnly);
-                if (firstOnly && found.Count > 0)
-                {
-                    return;
-                }
+                child.gameObject.CollectInChildren(type, includeInactive, found);
             }
         }
 
@@ -508,7 +500,7 @@ namespace UnityEngine
                 Engine.SendLifecycle(this, "OnDisable");
                 if (!live)
                 {
-                    Engine.StopCoroutines(this, null, null);
+                    Engine.StopCoroutines(this, null);
                 }
             }
         }

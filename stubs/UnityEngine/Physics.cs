@@ -23,18 +23,13 @@ namespace UnityEngine
         public bool isKinematic { get; set; }
         public bool useGravity { get; set; } = true;
         public RigidbodyConstraints constraints { get; set; }
-        public float drag { get; set; }
 
-        // One step: move by velocity (frozen axes kept), turn by angular velocity, slow down by drag.
+        // One step: move by velocity (frozen axes kept), turn by angular velocity.
         internal void Simulate(float dt)
         {
             if (isKinematic || dt <= 0f)
             {
                 return;
-            }
-            if (drag > 0f)
-            {
-                velocity = velocity * Mathf.Clamp01(1f - drag * dt);
             }
             Vector3 move = velocity * dt;
             if ((constraints & RigidbodyConstraints.FreezePositionX) != 0) move.x = 0f;

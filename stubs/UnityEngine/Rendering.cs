@@ -71,13 +71,8 @@ namespace UnityEngine
 
         public Ray ViewportPointToRay(Vector3 position)
         {
-            if (orthographic)
-            {
-                Vector3 origin = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
-                return new Ray(origin, transform.forward);
-            }
             Vector3 near = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
-            return new Ray(near, near - transform.position);
+            return new Ray(near, orthographic ? transform.forward : near - transform.position);
         }
 
         public Ray ScreenPointToRay(Vector3 position)
@@ -100,7 +95,6 @@ namespace UnityEngine
     public sealed class Shader : Object
     {
         private static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
-        private static readonly List<string> idNames = new List<string>();
 
         public static Shader Find(string name)
         {
@@ -114,8 +108,7 @@ namespace UnityEngine
             int id;
             if (!ids.TryGetValue(name, out id))
             {
-                id = idNames.Count;
-                idNames.Add(name);
+                id = ids.Count;
                 ids[name] = id;
             }
             return id;
@@ -134,13 +127,6 @@ namespace UnityEngine
         {
             this.shader = shader;
             name = shader == null ? "" : shader.name;
-        }
-
-        public Material(Material source)
-        {
-            shader = source.shader;
-            name = source.name;
-            CopyPropertiesFromMaterial(source);
         }
 
         public void CopyPropertiesFromMaterial(Material source)
@@ -187,27 +173,18 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        private Material sharedMaterialValue;
-        private bool instanced;
+        private Material materialValue;
 
-        // The renderer's own copy of its material, made on first use (as Unity does).
+        // The renderer's material, made on first use.
         public Material material
         {
             get
             {
-                if (!instanced)
+                if (materialValue == null)
                 {
-                    sharedMaterialValue = sharedMaterialValue != null
-                        ? new Material(sharedMaterialValue)
-                        : new Material(Shader.Find("Default-Diffuse"));
-                    instanced = true;
+                    materialValue = new Material(Shader.Find("Default-Diffuse"));
                 }
-                return sharedMaterialValue;
-            }
-            set
-            {
-                sharedMaterialValue = value;
-                instanced = true;
+                return materialValue;
             }
         }
     }
