@@ -37,10 +37,6 @@ public abstract class UITweener : MonoBehaviour
         float step = duration > 0f ? delta / duration : 1f;
         factor = Mathf.Clamp01(factor + (forward ? step : -step));
         bool finished = forward ? factor >= 1f : factor <= 0f;
-        if (finished)
-        {
-            factor = forward ? 1f : 0f;
-        }
         Sample(factor, finished);
         if (finished)
         {
@@ -62,20 +58,9 @@ public class TweenScale : UITweener
         set { transform.localScale = value; }
     }
 
-    // Ends exactly on from (factor 0) or to (factor 1).
+    // Exactly from at factor 0 and to at factor 1.
     protected override void OnUpdate(float factor, bool isFinished)
     {
-        if (factor <= 0f)
-        {
-            value = from;
-        }
-        else if (factor >= 1f)
-        {
-            value = to;
-        }
-        else
-        {
-            value = from * (1f - factor) + to * factor;
-        }
+        value = from * (1f - factor) + to * factor;
     }
 }

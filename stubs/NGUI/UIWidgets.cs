@@ -1,13 +1,8 @@
-// Stand-in for NGUI 3.x widgets (UIRect, UIWidget, UISprite, UITexture, UILabel, UIPanel, UIAtlas): they hold their values.
+// Stand-in for NGUI 3.x widgets (UIWidget, UISprite, UITexture, UILabel, UIPanel, UIAtlas): they hold their values.
 using System.Collections.Generic;
 using UnityEngine;
 
-public abstract class UIRect : MonoBehaviour
-{
-    public abstract float alpha { get; set; }
-}
-
-public class UIWidget : UIRect
+public class UIWidget : MonoBehaviour
 {
     [SerializeField]
     protected Color mColor = Color.white;
@@ -20,12 +15,6 @@ public class UIWidget : UIRect
     {
         get { return mColor; }
         set { mColor = value; }
-    }
-
-    public override float alpha
-    {
-        get { return mColor.a; }
-        set { mColor.a = value; }
     }
 
     public int width
@@ -59,10 +48,6 @@ public class UIWidget : UIRect
         transform.localPosition = new Vector3(Mathf.Round(position.x), Mathf.Round(position.y),
             Mathf.Round(position.z));
     }
-}
-
-public abstract class UIBasicSprite : UIWidget
-{
 }
 
 [System.Serializable]
@@ -113,7 +98,7 @@ public class UIAtlas : MonoBehaviour
     }
 }
 
-public class UISprite : UIBasicSprite
+public class UISprite : UIWidget
 {
     [SerializeField]
     private UIAtlas mAtlas;
@@ -150,7 +135,7 @@ public class UISprite : UIBasicSprite
     }
 }
 
-public class UITexture : UIBasicSprite
+public class UITexture : UIWidget
 {
 }
 
@@ -166,14 +151,6 @@ public class UILabel : UIWidget
     }
 }
 
-public class UIPanel : UIRect
+public class UIPanel : MonoBehaviour
 {
-    [SerializeField]
-    private float mAlpha = 1f;
-
-    public override float alpha
-    {
-        get { return mAlpha; }
-        set { mAlpha = Mathf.Clamp01(value); }
-    }
 }
