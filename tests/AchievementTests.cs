@@ -32,7 +32,7 @@ public class AchievementTests : EngineTest
         Assert.Empty(Object.FindObjectsOfType<UIPanel>());
         manager.ApplyAchivement(SCREENSHOT);
         Assert.Same(panel, Assert.Single(Object.FindObjectsOfType<UIPanel>()));
-        Assert.DoesNotContain(Engine.log, line => line.StartsWith("Error:"));
+        AssertNoError();
     }
 
     [Fact]

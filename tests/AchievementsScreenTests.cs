@@ -66,7 +66,7 @@ public class AchievementsScreenTests : EngineTest
         Assert.Equal(("City", 1, 2), (zone.categoryName, zone.collectablesGot, zone.collectablesTotal));
         AchievementsEntryInfo shot = Assert.Single(Assert.Single(ui.achievements));
         Assert.Equal(("General", true, 500), (shot.categoryName, shot.completed, shot.reward));
-        Assert.DoesNotContain(Engine.log, line => line.StartsWith("Error:"));
+        AssertNoError();
 
         ui.cars = null;
         ui.gameObject.SetActive(false);

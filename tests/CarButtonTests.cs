@@ -8,10 +8,7 @@ public class CarButtonTests : EngineTest
     // A UI camera (1 world unit a pixel, screen centre at the origin) and a 64-pixel button at (200, 0).
     private CarButtonBehaviour BuildButton()
     {
-        uiCamera = new GameObject("UICamera").AddComponent<Camera>();
-        uiCamera.orthographic = true;
-        uiCamera.orthographicSize = 360f;
-        uiCamera.transform.position = new Vector3(0f, 0f, -10f);
+        uiCamera = BuildUICamera();
         GameObject go = new GameObject("Button");
         go.SetActive(false);
         go.transform.position = new Vector3(200f, 0f, 0f);
@@ -53,7 +50,7 @@ public class CarButtonTests : EngineTest
         button.HideButton();
         Engine.Run(0.3f);
         Assert.Equal(Vector3.zero, button.transform.localScale);
-        Assert.DoesNotContain(Engine.log, line => line.StartsWith("Error:"));
+        AssertNoError();
     }
 
     [Theory]

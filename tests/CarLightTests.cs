@@ -58,7 +58,7 @@ public class CarLightTests : EngineTest
         Engine.Run(0.2f);
         Assert.InRange(slow.GetFloat(LIGHT), 0.5f, 0.95f);
         Assert.InRange(fast.GetFloat(LIGHT), 0.3f, slow.GetFloat(LIGHT) - 0.2f);
-        Assert.DoesNotContain(Engine.log, line => line.StartsWith("Error:"));
+        AssertNoError();
     }
 
     [Fact]

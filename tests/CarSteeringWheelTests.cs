@@ -6,10 +6,7 @@ public class CarSteeringWheelTests : EngineTest
     // The UI camera shows 1 world unit a pixel with the origin at the screen centre (640, 360), where the wheel is.
     private CarSteeringWheel BuildWheel(float angleMax)
     {
-        Camera uiCamera = new GameObject("UICamera").AddComponent<Camera>();
-        uiCamera.orthographic = true;
-        uiCamera.orthographicSize = 360f;
-        uiCamera.transform.position = new Vector3(0f, 0f, -10f);
+        Camera uiCamera = BuildUICamera();
         GameObject go = new GameObject("Wheel");
         go.SetActive(false);
         go.AddComponent<UIWidget>();
@@ -51,7 +48,7 @@ public class CarSteeringWheelTests : EngineTest
         Touch(wheel, "OnDrag", Vector2.zero, -100f, 0f);
         wheel.reset();
         Assert.Equal(0f, wheel.wheelAngleScaledToOne);
-        Assert.DoesNotContain(Engine.log, line => line.StartsWith("Error:"));
+        AssertNoError();
     }
 
     [Theory]

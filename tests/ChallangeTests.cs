@@ -95,11 +95,6 @@ public class ChallangeTests : EngineTest
         return ChallangeConfiguration.GetChallangeCircuit_LeaderboardId(key, ChallangeConfiguration.GetChallangeCircuitsSceneIndex(key)[circuit - 1]);
     }
 
-    private static void AssertNoError()
-    {
-        Assert.DoesNotContain(Engine.log, line => line.StartsWith("Error:"));
-    }
-
     [Fact]
     public void ZonePromptShowsTheChallangeEnteredLastAndHidesOutsideEveryZone()
     {
@@ -282,7 +277,6 @@ public class ChallangeTests : EngineTest
         Store(ChallangeType.Crashable, 1, 11);
         Store(ChallangeType.Crashable, 2, 10);
         Build(ChallangeType.Trial);
-        gui.crashableChallengeManager.minimumCrashesLocal = 10;
         ChallangeInfoCarExtension trial = new ChallangeInfoCarExtension { challangeKey = ChallangeKey.Trial };
         ChallangeInfoCarExtension crashable = new ChallangeInfoCarExtension { challangeKey = ChallangeKey.Crashable };
 

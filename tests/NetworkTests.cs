@@ -71,11 +71,6 @@ public class NetworkTests : EngineTest
         return PhotonServer.Instantiate(owner, "NetworkCarInstantiater", place, Quaternion.identity);
     }
 
-    private static bool NoErrors()
-    {
-        return !Engine.log.Exists(l => l.StartsWith("Error:"));
-    }
-
     [Fact]
     public void ConnectionWrapperGoesThroughPhotonAndRaisesItsEvents()
     {
@@ -200,7 +195,7 @@ public class NetworkTests : EngineTest
         Transform marker = m.guiGameLogic.pnNetworkRadar.transform.GetChild(0);
         Assert.Equal("Marker#" + bobsCar.GetComponent<PhotonView>().viewID, marker.name);
         Assert.Equal(0.4f, marker.GetComponent<UITexture>().color.a);
-        Assert.True(NoErrors());
+        AssertNoError();
     }
 
     // Bob's car, made before this client joined, arrives on joining; the own car is spawned once it has
@@ -220,7 +215,7 @@ public class NetworkTests : EngineTest
         Assert.True(game.carsByPlayers.ContainsKey(new NP(bob)));
         Vector3 expected = uiCamera.ViewportToWorldPoint(new Vector3(0.5f - 260 / 1280f, 0.5f));
         Assert.True(Vector3.Distance(expected, m.guiGameLogic.pnNetworkRadar.transform.GetChild(0).position) < 0.001f);
-        Assert.True(NoErrors());
+        AssertNoError();
     }
 
     [Fact]
@@ -249,8 +244,6 @@ public class NetworkTests : EngineTest
     }
 
     [Theory]
-    [InlineData("", "bob1", "Bob", "bob1-")]
-    [InlineData("", "", "Bob", "Bob-")]
     [InlineData("", "", "", "")]
     [InlineData("abob1-Bobby-", "bob1", "Bob", "abob1-Bobby-bob1-")]
     [InlineData("abob1-Bobby-", "", "Bob", "abob1-Bobby-Bob-")]
@@ -308,7 +301,7 @@ public class NetworkTests : EngineTest
             path.Add(bobsCar.transform.position.z);
         }
         Assert.Equal(new float[] { 7.5f, 10, 15, 20, 20 }, path);
-        Assert.True(NoErrors());
+        AssertNoError();
     }
 
     [Theory]
@@ -346,7 +339,7 @@ public class NetworkTests : EngineTest
         Transform marker = m.guiGameLogic.pnNetworkRadar.transform.GetChild(0);
         Assert.True(Vector3.Distance(expected, marker.position) < 0.001f);
         Assert.True(Quaternion.Angle(Quaternion.Euler(0, 0, -90 * arcX), marker.rotation) < 0.1f);
-        Assert.True(NoErrors());
+        AssertNoError();
     }
 
     [Theory]

@@ -154,11 +154,6 @@ public class RacingRoundTests : EngineTest
         }
     }
 
-    private static void NoErrors()
-    {
-        Assert.DoesNotContain(Engine.log, l => l.StartsWith("Error:"));
-    }
-
     [Fact]
     public void TwoPlayersRaceBothFinishAndTheRoundComesBackToWaiting()
     {
@@ -204,7 +199,7 @@ public class RacingRoundTests : EngineTest
         Assert.True(gui.pnWaitingForPlayers.activeSelf);
         Assert.False(gui.pnFinalResults.gameObject.activeSelf);
         Assert.Equal(50m, Unibiller.GetCurrencyBalance("credits"));
-        NoErrors();
+        AssertNoError();
     }
 
     [Theory]
@@ -238,7 +233,7 @@ public class RacingRoundTests : EngineTest
         Run(11);
         Assert.Equal(reward, Unibiller.GetCurrencyBalance("credits"));
         Assert.False(gui.pnPlayerWon.activeSelf);
-        NoErrors();
+        AssertNoError();
     }
 
     [Theory]
@@ -261,7 +256,7 @@ public class RacingRoundTests : EngineTest
         Assert.Equal(Phase.Waiting, race.currentPhase);
         Assert.False(gui.pnWaitCountdown.activeSelf);
         Assert.True(gui.pnWaitingForPlayers.activeSelf);
-        NoErrors();
+        AssertNoError();
     }
 
     private static bool SeesSpectators
@@ -294,7 +289,7 @@ public class RacingRoundTests : EngineTest
         Assert.True(Manager.Instance.networkManager.player.isReady);
         Assert.False(gui.pnSpectatorMode.activeSelf);
         Assert.False(SeesSpectators);
-        NoErrors();
+        AssertNoError();
     }
 
     [Fact]
@@ -319,7 +314,7 @@ public class RacingRoundTests : EngineTest
         PhotonServer.RemoveRemotePlayer(late);
         Engine.Step(0.1f);
         Assert.False(Manager.Instance.networkRooms.GetCustomFull());
-        NoErrors();
+        AssertNoError();
     }
 
     [Theory]
@@ -332,6 +327,6 @@ public class RacingRoundTests : EngineTest
         Join();
         Assert.Equal(DisconnectionCause.DisconnectBecauseOfRoomIsFull, Manager.Instance.connection.connectionLostCause);
         Assert.False(PhotonNetwork.inRoom);
-        NoErrors();
+        AssertNoError();
     }
 }
