@@ -38,7 +38,6 @@ namespace GaldaRa.Network
 
         protected virtual void Awake()
         {
-            view = GetComponent<PhotonView>();
         }
     }
 }

@@ -85,20 +85,14 @@ namespace GaldaRa.Network.Minigames
 
         protected virtual void StartGame()
         {
-            finished = false;
-            hasWinner = false;
         }
 
         protected virtual void Finish()
         {
-            hasWinner = true;
         }
 
         protected virtual void ResetGame()
         {
-            finished = false;
-            hasWinner = false;
-            Array.Clear(playerCars, 0, playerCars.Length);
         }
     }
 }
